@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FSM_Base : MonoBehaviour {
+
+	public FSM_Base()
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MoveSample : MonoBehaviour
+{
+    void Start()
+    {
+        iTween.MoveBy(this.gameObject, iTween.Hash("x", 2, "easeType", "easeInOutExpo", "loopType", "pingPong", "delay", .1));
+    }
+}
