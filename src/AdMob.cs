@@ -569,3 +569,17 @@ public class AdMob : MonoBehaviour
 
     #endregion
 }
+
+public enum eType_ADBanner
+{
+    None,
+    Normal,
+    SmartBanner,
+    NativeExpress,
+    NativeAdvanced,
+}
+
+public enum State_AD
+{
+    None,
+}

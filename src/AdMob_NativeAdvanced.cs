@@ -31,6 +31,10 @@ public enum ADID_Type
     Native_Advanced_Tips,
     Native_Advanced_PuzzleFrame,
     Max,
+    Banner = 4,
+    Interstitial = 5,
+    Interstitial_Video = 6,
+    RewardMediation = 7,
 }
 public class AdMob_NativeAdvanced : MonoBehaviour 
 {

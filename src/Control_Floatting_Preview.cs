@@ -180,3 +180,12 @@ public class Control_Floatting_Preview : MonoBehaviour
        yield return 0;
     }
 }
+
+public enum State_Floating_Preview
+{
+    None,
+    Idle,
+    Open,
+    Close,
+    Change_Size,
+}

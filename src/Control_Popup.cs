@@ -197,3 +197,15 @@ public class Control_Popup : MonoBehaviour
         Title.text = str;
     }
 }
+
+public delegate void OnClick_Popup();
+
+public enum Style_Popup
+{
+    None = -1,
+    YesNo = 0,
+    OK = 1,
+    AskRewardVideo,
+    GetRewardVideo,
+    GetRewardLinkFacebook,
+}

@@ -428,3 +428,15 @@ public class Control_Puzzle_Category : MonoBehaviour
         GetReward();
     }
 }
+
+public enum Type_Control_Category
+{
+    None,
+    CategoryList,
+    ImageList,
+    FavoritePuzzle,
+    PreviousGame,
+    Recommand,
+    SettingView,
+    MyPicture_Add,
+}

@@ -139,3 +139,8 @@ public class Control_Stage_Clear : MonoBehaviour {
 
     }
 }
+
+public enum PuzzleCategory
+{
+    Event = 10,
+}

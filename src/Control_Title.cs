@@ -139,13 +139,13 @@ public class Control_Title : MonoBehaviour {
 	}
 	
 	public void Set_Ready() {
-		if (Manager_GameLogin.Instance.IsFacebookLogin || Document.Instance.UserInfo.TypeLogin == LoginType.User)
+		if (Manager_GameLogin.Instance.IsFacebookLogin || Document.Instance.UserInfo.TypeLogin == Type_Login.Anomymous)
         {
             if (Manager_GameLogin.Instance.IsFacebookLogin)
             {
                 OnClick_FacebookLogin();
             }
-            else if (Document.Instance.UserInfo.TypeLogin == LoginType.User)
+            else if (Document.Instance.UserInfo.TypeLogin == Type_Login.Anomymous)
             {
                 OnClick_GuestLogin();
             }

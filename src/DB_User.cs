@@ -874,3 +874,12 @@ public class DB_New_User_Statistics
     }
     #endregion //server
 }
+
+public enum Type_Login
+{
+    None,
+    Anomymous,
+    Facebook,
+    Facebook_Link_First,
+    Facebook_Link_Already,
+}

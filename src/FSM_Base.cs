@@ -7,3 +7,6 @@ public class FSM_Base : MonoBehaviour {
 
     }
 }
+
+public delegate System.Collections.IEnumerator Delegate_FSM();
+public delegate void Delegate_FSM_Update();

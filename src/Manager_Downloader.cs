@@ -300,3 +300,11 @@ public class Manager_Downloader : MonoBehaviour
         }
     }
 }
+
+public enum State_Network
+{
+    None,
+    Checking,
+    Enable,
+    Disable,
+}

@@ -205,3 +205,14 @@ public class Data_StageInfo
     public int Index = -1;
     public int SliceCount = 4;
 }
+
+public enum Game_Platform
+{
+    Mobile,
+    PlayGoogle,
+    iPhone,
+    iPhoneX,
+    iPad,
+    Amazon,
+    SlideMe,
+}

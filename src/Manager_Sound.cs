@@ -239,3 +239,32 @@ public class Manager_Sound : MonoBehaviour {
 		m_this = this;
 	}
 }
+
+public enum SOUND_BGM
+{
+    None = -1,
+}
+
+public enum SOUND_EFFECT
+{
+    None = -1,
+}
+
+public enum Type_Sound_Main
+{
+    Popup = 18,
+    Popup_Close,
+    Reward_Daily_B,
+    Reward_Daily_C,
+    Reward_Present,
+    Reward_Present_Receive,
+}
+
+public enum SoundEffect
+{
+    Common_Tap = 24,
+    menu_star_pop,
+    menu_reward_in,
+    menu_reward_last,
+    main_game_clear,
+}

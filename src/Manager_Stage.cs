@@ -1687,3 +1687,8 @@ public class Manager_Stage : MonoBehaviour
 		}
 	}
 }
+
+public enum Touch_State
+{
+    None,
+}

@@ -1,0 +1,7 @@
+using System;
+
+// One row of MyQuestTable.
+[Serializable]
+public struct QuestContent
+{
+}
