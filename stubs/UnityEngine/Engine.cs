@@ -64,6 +64,8 @@ namespace UnityEngine
             Debug.unityLogger.logEnabled = true;
             Application.targetFrameRate = -1;
             Resources.Reset();
+            Firebase.Database.FirebaseDatabase.Reset();
+            Firebase.Auth.FirebaseAuth.Reset();
         }
 
         static void FrameBody()
