@@ -142,15 +142,15 @@ public class Host_Commands
         return list;
     }
 
-    static void Walk(Transform t, List<GameObject> list, bool isActiveOnly)
+    static void Walk(Transform t, List<GameObject> list, bool isActiveOnly, Vector2 pos = default(Vector2))
     {
-        if (isActiveOnly && !t.gameObject.activeInHierarchy)
-            return;
-        if (isActiveOnly && t.GetComponent<Canvas>() != null && Mathf.Abs(t.localPosition.x) > 1280)
-            return;     // a menu canvas moved off the screen
+        pos += (Vector2)t.localPosition;
+        if (isActiveOnly && (!t.gameObject.activeInHierarchy || t.localScale.x == 0
+            || (t is RectTransform && (Mathf.Abs(pos.x) > 641 || Mathf.Abs(pos.y) > 361))))
+            return;     // not shown, or moved off the screen
         list.Add(t.gameObject);
         for (int i = 0; i < t.childCount; i++)
-            Walk(t.GetChild(i), list, isActiveOnly);
+            Walk(t.GetChild(i), list, isActiveOnly, pos);
     }
 
     // NAME, or NAME#N for the Nth element of that name in scene order; else the topmost (last) one.

@@ -199,7 +199,9 @@ public static partial class Host_Scenes
         Transform clear = canvasClear.transform;
         stage.Obj_Frame_GameClear = Host_Build.Image("Frame_GameClear", clear, "clear_frame").gameObject;
         stage.Obj_Image_Logo = Host_Build.Image("Image_Logo", clear, "clear_logo").gameObject;
-        stage.Obj_Panel_Clear = Host_Build.Obj("Panel_Clear", clear);
+        Transform anchor = Host_Build.Obj("Anchor_Right", clear).transform;
+        Host_Build.Position(anchor, 640, 0);
+        stage.Obj_Panel_Clear = Host_Build.Obj("Panel_Clear", anchor);
         Transform panel = stage.Obj_Panel_Clear.transform;
         Control_Stage_Clear stageClear = panel.gameObject.AddComponent<Control_Stage_Clear>();
         stageClear.Text_PlayTime = Host_Build.Text("Text_PlayTime", panel);
