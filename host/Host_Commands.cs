@@ -144,7 +144,8 @@ public class Host_Commands
 
     static void Walk(Transform t, List<GameObject> list, bool isActiveOnly, Vector2 pos = default(Vector2))
     {
-        pos += (Vector2)t.localPosition;
+        if (t.parent == null || t.parent.GetComponent<LayoutGroup>() == null)
+            pos += (Vector2)t.localPosition;     // a layout group's children stand where its layout puts them
         if (isActiveOnly && (!t.gameObject.activeInHierarchy || t.localScale.x == 0
             || (t is RectTransform && (Mathf.Abs(pos.x) > 641 || Mathf.Abs(pos.y) > 361))))
             return;     // not shown, or moved off the screen

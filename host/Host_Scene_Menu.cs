@@ -83,6 +83,7 @@ public static partial class Host_Scenes
         menu.ScrollRect_Category.verticalScrollbar = Host_Build.Scrollbar("Scrollbar_Category", menu.ScrollRect_Category.transform);
         menu.Root_Puzzle_Image = Host_Build.Obj("Root_Puzzle_Image", menu.ScrollRect_Category.transform).transform;
         menu.ScrollRect_Category.content = (RectTransform)menu.Root_Puzzle_Image;
+        menu.Root_Puzzle_Image.gameObject.AddComponent<GridLayoutGroup>();
         menu.RectTransform_PuzzleList = (RectTransform)menu.ScrollRect_Category.transform;
 
         menu.Control_FavoritePuzzle = Host_Build.Add<Control_Favorite_Puzzles>("Favorite_Puzzles", main);

@@ -351,7 +351,10 @@ public class Control_Puzzle_Category : MonoBehaviour
         Image.texture = Data.Texture_Thumb;
 
         if (ControlType == Type_Control_Category.ImageList)
-            MyButton.onClick.AddListener(() => { OnClick_This(); });
+        {
+            MyButton.onClick.RemoveListener(OnClick_This);
+            MyButton.onClick.AddListener(OnClick_This);
+        }
     }
 
     void SetImage_Thumb()

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Firebase.Database;
 
-// The user's puzzles (GS): a category per server count, plus category 99 for photo puzzles (990000 + n, n < CP).
+// The user's puzzles (GS): a category per server count (PL: index 0..99, 0 = none), plus 99 for photo puzzles (990000 + n, n < CP).
 [Serializable]
 public class DB_User_Game_Statistics
 {
@@ -14,8 +14,6 @@ public class DB_User_Game_Statistics
     public List<DB_User_Category_Statistics> Categories = new List<DB_User_Category_Statistics>();
     [NonSerialized]
     public List<DB_User_Puzzle_Info_Statistics> Puzzles = new List<DB_User_Puzzle_Info_Statistics>();
-    [NonSerialized]
-    int nPhotoCount = 0;
 
     public float OpenPercent
     {
@@ -41,8 +39,10 @@ public class DB_User_Game_Statistics
         DBRef = Parents.DBRef.Child(DBKEY.Game_Statistics);
 
         List<int> listCount = DB_ServerInfo.Instance.PuzzleList;
-        for (int i = 0; i < listCount.Count; i++)
+        for (int i = 0; i < listCount.Count && i < 99; i++)
         {
+            if (listCount[i] == 0)
+                continue;
             DB_User_Category_Statistics category = GetCategory(i);
             for (int n = 0; n < listCount[i]; n++)
             {
@@ -51,24 +51,22 @@ public class DB_User_Game_Statistics
         }
         GetCategory(99);
 
-        Parents.User_Statistics.ValueChanged += OnValueChange_UserStatistics;
-    }
-
-    // HC and CP arrive here: photo puzzles made since (and still in the DB) join category 99.
-    void OnValueChange_UserStatistics(object sender, DB_Valuechange_EventArgs e)
-    {
-        int nFrom = nPhotoCount;
-        int nTo = Parents.User_Statistics.CP;
-        if (nTo <= nFrom)
-            return;
-        nPhotoCount = nTo;
-
-        DBRef.Child(DBKEY.Category + "/99").GetValueAsync().ContinueWith(task =>
+        // What the user has: best times per slice, and the photo puzzles still kept (990000 + n, n < CP).
+        DBRef.Child(DBKEY.Category).GetValueAsync().ContinueWith(task =>
         {
-            for (int n = nFrom; n < nTo; n++)
+            foreach (DataSnapshot snapCategory in task.Result.Children)
             {
-                if (task.Result.Child(string.Format("{0:000000}/{1}", 990000 + n, DBKEY.Info)).Exists)
-                    GetCategory(99).GetPuzzle(990000 + n);
+                foreach (DataSnapshot snapPuzzle in snapCategory.Children)
+                {
+                    int nPuzzle = int.Parse(snapPuzzle.Key);
+                    DB_User_Puzzle_Info_Statistics puzzle = Get_Puzzle(nPuzzle);
+                    if (puzzle == null && nPuzzle / 10000 == 99 && snapPuzzle.Child(DBKEY.Info).Exists)
+                        puzzle = GetCategory(99).GetPuzzle(nPuzzle);
+                    if (puzzle == null)
+                        continue;
+                    foreach (DataSnapshot snapSlice in snapPuzzle.Child(DBKEY.Slice).Children)
+                        puzzle.Get_Slice(int.Parse(snapSlice.Key)).ParseSnapshot(snapSlice);
+                }
             }
         });
     }
@@ -83,8 +81,6 @@ public class DB_User_Game_Statistics
         }
         Puzzles.Clear();
         Categories.Clear();
-        if (Parents != null)
-            Parents.User_Statistics.ValueChanged -= OnValueChange_UserStatistics;
     }
 
     public DB_User_Category_Statistics GetCategory(int nCategory)

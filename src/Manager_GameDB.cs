@@ -114,12 +114,23 @@ public class Manager_GameDB : MonoBehaviour
 
     public void Write_User_Statistics_NewUser_Anomy()
     {
-        Write_Statistics(DBKEY.NewUser_Anomy);
+        Write_NewUser(DBKEY.NewUser_Anomy);
     }
 
     public void Write_User_Statistics_New_FacebookUser()
     {
-        Write_Statistics(DBKEY.NewUser_Facebook);
+        Write_NewUser(DBKEY.NewUser_Facebook);
+    }
+
+    // A new user's first login counts in its LC.
+    void Write_NewUser(string key)
+    {
+        User.User_Statistics.DBRef.RunTransaction(mutableData =>
+        {
+            GameDB.DBUtil.CountUp(mutableData, DBKEY.Login_Count);
+            return TransactionResult.Success(mutableData);
+        });
+        Write_Statistics(key);
     }
 
     public void Write_User_Statistics_GuestLinkUser_Facebook()

@@ -172,6 +172,7 @@ public class Unit_Tile : FSM_Base
     IEnumerator Move_Down_Enter()
     {
         IsProcessingEnter = true;
+        yield return 0;
         while (IsStop)
         {
             yield return 0;
@@ -184,6 +185,7 @@ public class Unit_Tile : FSM_Base
     IEnumerator Move_To_Wait_Enter()
     {
         IsProcessingEnter = true;
+        yield return 0;
         while (IsStop)
         {
             yield return 0;
