@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -147,11 +148,19 @@ public class Host_Commands
         if (t.parent == null || t.parent.GetComponent<LayoutGroup>() == null)
             pos += (Vector2)t.localPosition;     // a layout group's children stand where its layout puts them
         if (isActiveOnly && (!t.gameObject.activeInHierarchy || t.localScale.x == 0
-            || (t is RectTransform && (Mathf.Abs(pos.x) > 641 || Mathf.Abs(pos.y) > 361))))
+            || (t is RectTransform && Off_Screen((RectTransform)t, pos))))
             return;     // not shown, or moved off the screen
         list.Add(t.gameObject);
         for (int i = 0; i < t.childCount; i++)
             Walk(t.GetChild(i), list, isActiveOnly, pos);
+    }
+
+    // no part of its rect (pivot at pos) on the screen
+    static bool Off_Screen(RectTransform t, Vector2 pos)
+    {
+        Vector2 size = Vector2.Scale(t.sizeDelta, t.localScale);
+        Vector2 min = pos - Vector2.Scale(size, t.pivot);
+        return min.x + size.x < -641 || min.x > 641 || min.y + size.y < -361 || min.y > 361;
     }
 
     // NAME, or NAME#N for the Nth element of that name in scene order; else the topmost (last) one.
@@ -190,15 +199,18 @@ public class Host_Commands
         Dropdown dropdown = obj.GetComponent<Dropdown>();
         Toggle toggle = obj.GetComponent<Toggle>();
         Button button = obj.GetComponent<Button>();
-        if (dropdown != null && option != null)
-            dropdown.value = int.Parse(option);
-        else if (toggle != null)
+        Engine.Run(() =>    // on the frame loop, as a touch is: tasks the handlers start continue there
         {
-            if (toggle.interactable)
-                toggle.isOn = !toggle.isOn;
-        }
-        else if (button != null)
-            button.Press();
+            if (dropdown != null && option != null)
+                dropdown.value = int.Parse(option);
+            else if (toggle != null)
+            {
+                if (toggle.interactable)
+                    toggle.isOn = !toggle.isOn;
+            }
+            else if (button != null)
+                button.Press();
+        });
         Frames(1);
     }
 
@@ -223,17 +235,17 @@ public class Host_Commands
         Vector2 from = Screen_Position(obj.transform);
         PointerEventData data = new PointerEventData(EventSystem.current);
         data.position = from;
-        trigger.OnBeginDrag(data);
+        Engine.Run(() => trigger.OnBeginDrag(data));
         Frames(1);
         for (int i = 1; i <= nSteps; i++)
         {
             Vector2 pos = from + delta * ((float)i / nSteps);
             data.delta = pos - data.position;
             data.position = pos;
-            trigger.OnDrag(data);
+            Engine.Run(() => trigger.OnDrag(data));
             Frames(1);
         }
-        trigger.OnEndDrag(data);
+        Engine.Run(() => trigger.OnEndDrag(data));
         Frames(1);
     }
 
@@ -246,7 +258,7 @@ public class Host_Commands
             Console.WriteLine("no " + name + " on the screen");
             return;
         }
-        slider.value = fValue;
+        Engine.Run(() => slider.value = fValue);
         Frames(1);
     }
 
@@ -276,13 +288,30 @@ public class Host_Commands
             Dropdown dropdown = obj.GetComponent<Dropdown>();
             if (dropdown != null)
                 sb.AppendLine("Dropdown " + obj.name + " = " + dropdown.value + " " + (dropdown.options.Count > dropdown.value && dropdown.value >= 0 ? dropdown.options[dropdown.value].text : ""));
+            Image icon = obj.GetComponent<Image>();
+            if (icon != null && icon.enabled && icon.color.a > 0 && obj.GetComponent<Selectable>() == null)
+                sb.AppendLine("Image " + obj.name + (icon.overrideSprite != icon.sprite ? " swapped to " + icon.overrideSprite.name : ""));
+            RawImage image = obj.GetComponent<RawImage>();
+            if (image != null && obj.name.StartsWith("Image_") && obj.name.EndsWith("Preview"))
+                sb.AppendLine("Preview " + obj.name + ": " + image.texture.width + " x " + image.texture.height);
+            Control_Floatting_Preview floating = obj.GetComponent<Control_Floatting_Preview>();
+            if (floating != null)
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "Preview {0} at {1} {2} size {3} {4}", obj.name,
+                    Value(Screen_Position(obj.transform).x), Value(Screen_Position(obj.transform).y),
+                    Value(floating.rectTransform.sizeDelta.x), Value(floating.rectTransform.sizeDelta.y)));
         }
+        if (Manager_Sound.Instance != null)     // the speaker: what plays, at what volume
+            foreach (AudioSource source in Manager_Sound.Instance.BGMs.Concat(Manager_Sound.Instance.Effects))
+                if (source.isPlaying && !source.mute)
+                    sb.AppendLine("Sound " + source.name + " volume " + Value(source.volume));
         Manager_Stage stage = Manager_Stage.Instance;
         if (stage != null && stage.gameObject.activeInHierarchy)
         {
             foreach (Unit_Tile tile in stage.List_UnitTiles)
             {
                 Vector3 screen = stage.Camera_Game.WorldToScreenPoint(tile.transform.position);
+                if (screen.z > 1000)
+                    continue;   // beyond the camera's far clip plane: not drawn
                 sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "Piece {0} at {1} {2} place {3} {4}{5}", tile.name,
                     Value(screen.x), Value(screen.y),
                     Value(stage.Camera_Game.WorldToScreenPoint(tile.transform.parent.TransformPoint(tile.Position_Place)).x),

@@ -159,7 +159,8 @@ public static partial class Host_Scenes
 
         stage.Button_Setting = Host_Build.Button("Button_Setting", ui, stage, "OnClick_Setup");
         stage.Obj_Setup = Host_Build.Obj("Obj_Setup", ui);
-        Transform setup = stage.Obj_Setup.transform;
+        Transform setup = Host_Build.Obj("Anchor_Setup", stage.Obj_Setup.transform).transform;
+        Host_Build.Position(setup, 715, 0);     // the tools wait off the right edge; Obj_Setup at -153 slides them in
         Host_Build.Button("Button_Pause", setup, stage, "OnClick_Pause");
         Host_Build.Button("Button_Hint", setup, stage, "OnClick_RandomHint");
         stage.Text_Hint = Host_Build.Text("Text_Hint", setup, "0");

@@ -91,6 +91,7 @@ public static partial class Host_Scenes
         {
             Control_Puzzle_Category favorite = Object.Instantiate(menu.Prefab_Control_ImageList, menu.Control_FavoritePuzzle.transform);
             favorite.name = "Favorite_" + i;
+            favorite.MyButton.onClick.AddPersistentListener(menu, "OnClick_PuzzleImage", favorite);
             menu.Control_FavoritePuzzle.List_Puzzle_Images.Add(favorite);
         }
 
@@ -110,6 +111,8 @@ public static partial class Host_Scenes
         album.Image_Mark_Plus.gameObject.AddComponent<Button>().onClick.AddPersistentListener(album, "OnClick_OpenAlbum");
         album.Image_Mark_Plus.name = "Button_OpenAlbum";
         album.Obj_Get_Reward_Video = Host_Build.Button("Button_Get_Reward_Video", album.transform, album, "ShowRewardedAd").gameObject;
+        album.Button_Back.onClick = new Button.ButtonClickedEvent();    // the album's Back goes to the menu: no photo yet = no Data to release
+        album.Button_Back.onClick.AddPersistentListener(menu, "OnClick_Back");
         menu.Control_Settings = new Control_Setting_Stage[] { prev, setting, album };
         menu.Detail_Puzzle_Setting = null;
         menu.Photo_Image = Host_Build.Raw("Photo_Image", canvases[2].transform);

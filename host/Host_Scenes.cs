@@ -26,7 +26,10 @@ public static partial class Host_Scenes
 
         Manager_Sound sound = Host_Build.Add<Manager_Sound>("Manager_Sound", root.transform);
         for (int i = 0; i < 16; i++)
+        {
             sound.BGMs.Add(Host_Build.Audio("BGM_" + i, sound.transform, 44100 * 60));
+            sound.BGMs[i].loop = true;      // music loops
+        }
         for (int i = 0; i < 29; i++)
             sound.Effects.Add(Host_Build.Audio("Effect_" + i, sound.transform, 44100));
 

@@ -50,6 +50,7 @@ public class Control_Popup_Reward : Control_Popup
 
     public override void OnClick_Yes()
     {
+        Button_Close.onClick.RemoveListener(OnClick_Yes);
         Manager_Sound.Instance.Play_Effect((int)Type_Sound_Main.Reward_Present_Receive);
 
         switch (Style)

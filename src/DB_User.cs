@@ -570,13 +570,12 @@ public class DB_User
             User_Statistics.MT = GameDB.DBUtil.GetLongValue(mutableData, DBKEY.Last_Login_Month_TimeStamp);
 
             var lastTime = GameDB.DBUtil.Get_DateTime(User_Statistics.LT);
-            if (lastTime.DayOfYear != DB_ServerInfo.Instance.Access_ClientTime.DayOfYear || User_Statistics.LT == 0)
+            if (lastTime.Date != DB_ServerInfo.Instance.Access_ClientTime.Date || User_Statistics.LT == 0)
             {
                 IsDayFirst = true;
                 GameDB.DBUtil.CountUp(mutableData, DBKEY.Daily_LoginCount);
 
-                if ((DB_ServerInfo.Instance.Access_ClientTime.DayOfYear == 1 && lastTime.DayOfYear >= 365 /*윤년때문에*/ ) ||
-                    DB_ServerInfo.Instance.Access_ClientTime.DayOfYear == lastTime.DayOfYear + 1)//연속 로그인중
+                if (lastTime.Date.AddDays(1) == DB_ServerInfo.Instance.Access_ClientTime.Date)//연속 로그인중
                 {
                     GameDB.DBUtil.CountUp(mutableData, DBKEY.Continuos_LoginCount);
                 }
@@ -606,7 +605,7 @@ public class DB_User
                 mutableData.Child(DBKEY.Create_DateTime_TimeStamp).Value = DB_ServerInfo.Instance.ServerTimeStamp;
             }
 
-            if (GameDB.DBUtil.Get_DateTime(User_Statistics.MT).Month != DB_ServerInfo.Instance.Access_ClientTime.Month || User_Statistics.MT == 0)
+            if (GameDB.DBUtil.Get_DateTime(User_Statistics.MT).Month != DB_ServerInfo.Instance.Access_ClientTime.Month || GameDB.DBUtil.Get_DateTime(User_Statistics.MT).Year != DB_ServerInfo.Instance.Access_ClientTime.Year || User_Statistics.MT == 0)
             {
                 IsMonthFirst = true;
                 mutableData.Child(DBKEY.Last_Login_Month_TimeStamp).Value = DB_ServerInfo.Instance.ServerTimeStamp;

@@ -23,7 +23,7 @@ public class Data_Mask_TextureInfo
 
     static Texture2D Make_Plain_Band(int nWidth, int nSliceCount)
     {
-        int nHeight = nWidth / nSliceCount;
+        int nHeight = (nWidth + nSliceCount - 1) / nSliceCount;    // rounded up, so that pieces saved side by side link at load
         Color grey = new Color32(127, 127, 127, 255);
         Color cut = new Color32(127, 127, 127, 0);
         Color[] colors = new Color[nWidth * nHeight];

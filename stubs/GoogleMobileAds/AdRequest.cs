@@ -9,6 +9,9 @@ namespace GoogleMobileAds.Api
 
         AdRequest(Builder builder) { Extras = new Dictionary<string, string>(builder.extras); }
 
+        // Stand-in only: how the network serves an ad for this request, as the shown line says it.
+        internal string Served { get { string npa; return Extras.TryGetValue("npa", out npa) && npa == "1" ? " (non-personalized)" : ""; } }
+
         public class Builder
         {
             internal readonly Dictionary<string, string> extras = new Dictionary<string, string>();

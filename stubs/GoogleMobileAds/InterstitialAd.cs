@@ -18,11 +18,13 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLeavingApplication;
 
         bool loaded, destroyed;
+        AdRequest request;
 
         public InterstitialAd(string adUnitId) { }
 
         public void LoadAd(AdRequest request)
         {
+            this.request = request;
             MainThreadQueue.Later(() =>
             {
                 if (destroyed)
@@ -40,7 +42,7 @@ namespace GoogleMobileAds.Api
             if (!IsLoaded())
                 return;
             loaded = false;
-            Console.WriteLine("ad interstitial shown");
+            Console.WriteLine("ad interstitial shown" + request.Served);
             if (OnAdOpening != null)
                 OnAdOpening(this, EventArgs.Empty);
             MainThreadQueue.Later(() =>

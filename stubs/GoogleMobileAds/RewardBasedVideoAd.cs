@@ -23,11 +23,13 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLeavingApplication;
 
         bool loaded;
+        AdRequest request;
 
         RewardBasedVideoAd() { }
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
+            this.request = request;
             MainThreadQueue.Later(() =>
             {
                 loaded = true;
@@ -43,7 +45,7 @@ namespace GoogleMobileAds.Api
             if (!loaded)
                 return;
             loaded = false;
-            Console.WriteLine("ad reward video shown");
+            Console.WriteLine("ad reward video shown" + request.Served);
             MainThreadQueue.Later(() =>
             {
                 if (OnAdOpening != null)

@@ -39,6 +39,8 @@ namespace UnityEngine
                     string status = Environment.GetEnvironmentVariable("JIGSAW_CONSENT");
                     if (string.IsNullOrEmpty(status))
                         status = "PERSONALIZED,false";
+                    if (name == "Load_ConsentForm")
+                        Console.WriteLine("consent form: " + status);     // the form on the screen, and the player's answer
                     MainThreadQueue.Later(() => UnitySendMessage("AdmobConsent", "Recv_ConsentStatus", status));
                     return null;
             }

@@ -42,7 +42,8 @@ namespace UnityEngine
         double m_StartTime, m_PausedAt;
 
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
+        float m_Volume = 1f;
+        public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public bool mute { get; set; }
         public bool loop { get; set; }
 
