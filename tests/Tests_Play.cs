@@ -36,6 +36,11 @@ public class Tests_Play
         return string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {3}", from.x, from.y, to.x, to.y);
     }
 
+    static string[] Screens(string output)
+    {
+        return output.Split("--- screen").Skip(1).ToArray();
+    }
+
     static float F(Match m, int n)
     {
         return float.Parse(m.Groups[n].Value, CultureInfo.InvariantCulture);
@@ -98,7 +103,7 @@ public class Tests_Play
         {
             string output = game.Play(With(To_Puzzle.Take(8).ToArray(), "show", "wait 2", "show",
                 "slide Slider_Slice_Size 4", "show", "slide Slider_Slice_Size 8", "show"));
-            string[] screens = output.Split("--- screen").Skip(1).ToArray();
+            string[] screens = Screens(output);
             Assert.Contains("Button Button_Start (off)", screens[0]);
             Assert.Contains("Slider DownloadProgress = 0", screens[0]);
             Assert.Contains("Button Button_Start\n", screens[1]);
@@ -128,7 +133,7 @@ public class Tests_Play
             string output = game.Play(With(Start, "show", Drag(start[T(1, 0)].At, vJoin), "wait 1", "show",
                 Drag(start[T(0, 0)].At, vFree), "wait 1", "show",
                 Drag(vFree, start[T(0, 0)].Place + new Vector2(8, -8)), "wait 1", "show"));
-            string[] screens = output.Split("--- screen").Skip(1).ToArray();
+            string[] screens = Screens(output);
             Assert.Equal(16, Pieces(screens[0]).Count);
             Assert.True(start.Values.All(p => p.At.x < start[T(0, 0)].Place.x - fSlice / 2 || p.At.x > start[T(3, 0)].Place.x + fSlice / 2));
 
@@ -169,7 +174,7 @@ public class Tests_Play
         {
             string output = game.Play(With(Start, "pinch 640 360 2", "wait 0.5", "show", "drag 640 700 700 650", "wait 0.5", "show",
                 "tap 640 700", "tap 640 700", "wait 0.5", "show"));
-            string[] screens = output.Split("--- screen").Skip(1).ToArray();
+            string[] screens = Screens(output);
             Vector2 vZoomed = vCenter + (vPlace - vCenter) * 2;
             Near(vZoomed, Pieces(screens[0])[T(0, 0)].Place);
             Near(vZoomed + new Vector2(60, -50), Pieces(screens[1])[T(0, 0)].Place);
@@ -187,7 +192,7 @@ public class Tests_Play
                 "tap Button_Preview", "show", "tap Button_Preview", "tap Button_Float_Preview", "wait 1", "show",
                 "drag Floating_Preview 100 -50", "drag Button_Sizer 400 -400", "show", "drag Button_Sizer -400 400", "show",
                 "drag Button_Sizer -50 -60", "show", "tap Button_Float_Close", "wait 1", "show"));
-            string[] screens = output.Split("--- screen").Skip(1).ToArray();
+            string[] screens = Screens(output);
             Assert.DoesNotContain("Button_Hint", screens[0]);
             Assert.Contains("Button Button_Hint", screens[1]);
 
@@ -233,7 +238,7 @@ public class Tests_Play
         {
             string output = game.Play(With(With(Start, Place_All(Fresh())), "wait 2", "show", "wait 10", "show",
                 "tap Button_Share", "wait 1", "tap Button_Exit", "wait 3", "show"));
-            string[] screens = output.Split("--- screen").Skip(1).ToArray();
+            string[] screens = Screens(output);
             double fFirst = (double)User(game)["GS"]["CA"]["03"]["030001"]["SL"]["04"]["R"];
             string time = string.Format("00:00:{0:00}", (int)fFirst);
             Assert.DoesNotContain("Text_PlayTime: " + time, screens[0]);
@@ -248,7 +253,7 @@ public class Tests_Play
             // again, slower: the clear bonus only, the best time stays; Escape leaves the cleared game
             string[] again = { "wait 5", "tap 640 360", "wait 3", "tap Control_Category(Clone)#3", "wait 1", "tap Puzzle_ImageList_030001", "wait 2", "show", "tap Button_Start", "wait 16" };
             output = game.Play(With(With(again, Place_All(Scout(game, again))), "wait 12", "show", "key Escape", "wait 3", "show"));
-            screens = output.Split("--- screen").Skip(1).ToArray();
+            screens = Screens(output);
             Assert.Contains("Text_BestClear_Time: " + time, screens[0]);
             Assert.Contains("Image Obj_Check_FirstClear", screens[0]);
             Assert.Contains("Text_ClearBonus: 8", screens[1]);
@@ -271,7 +276,7 @@ public class Tests_Play
             string output = game.Play(With(Start, Drag(start[T(1, 0)].At, vJoin), Drag(start[T(2, 1)].At, start[T(2, 1)].Place), "wait 1", "show",
                 "key Escape", "wait 1", "tap Button_MainMenu", "wait 3", "show", "tap Button_PlayPrevGame", "wait 6", "show",
                 Drag(start[T(3, 3)].At, new Vector2(700, 150)), "wait 6"));
-            string[] screens = output.Split("--- screen").Skip(1).ToArray();
+            string[] screens = Screens(output);
             Dictionary<string, Piece> left = Pieces(screens[0]);
             Assert.Contains("Text Text_Title: Previous Puzzle", screens[1]);
             Assert.Contains("Button Puzzle_ImageList_030001", screens[1]);
@@ -283,7 +288,7 @@ public class Tests_Play
             }
 
             output = game.Play("wait 5", "tap 640 360", "wait 3", "tap Button_PlayPrevGame", "wait 6", "show", Drag(left[T(0, 0)].At, vFree), "wait 1", "show");
-            screens = output.Split("--- screen").Skip(1).ToArray();
+            screens = Screens(output);
             Dictionary<string, Piece> restarted = Pieces(screens[0]);
             Near(new Vector2(700, 150), restarted[T(3, 3)].At);
             Assert.True(restarted[T(2, 1)].Placed);
@@ -322,7 +327,7 @@ public class Tests_Play
             string output = game.Play(With(Start, Drag(start[T(1, 0)].At, start[T(0, 0)].At + vRight), Drag(start[T(1, 1)].At, vB + vRight),
                 Drag(vB, vDrop), "wait 1", "show", Drag(vDrop + vRight, vFree), "wait 1", "show",
                 Drag(vFree, start[T(1, 1)].Place + new Vector2(10, 0)), "wait 1", "show"));
-            string[] screens = output.Split("--- screen").Skip(1).ToArray();
+            string[] screens = Screens(output);
             Dictionary<string, Piece> merged = Pieces(screens[0]);
             Near(merged[T(0, 1)].At - vDown, merged[T(0, 0)].At);
             Dictionary<string, Piece> moved = Pieces(screens[1]);
