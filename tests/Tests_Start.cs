@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -56,6 +57,22 @@ public class Tests_Start
             Assert.Equal(2, (int)user["US"]["LC"]);
             Assert.Equal(1, (int)user["US"]["DC"]);
             Assert.Equal(id, (string)user["UI"]["ID"]);
+        }
+    }
+
+    [Fact]
+    public void J6_Category_Lists_Open_Then_New_Then_By_Index_Locked_Ones_Marked_And_Back_Returns()
+    {
+        using (Game_Play game = new Game_Play())
+        {
+            string output = game.Play("wait 5", "tap 640 360", "wait 3", "tap Button_Close", "wait 2",
+                "tap Control_Category(Clone)#0", "wait 1", "show", "tap Button_Back_List", "wait 1", "show");
+            string list = output.Substring(0, output.LastIndexOf("--- screen"));
+            string[] order = Regex.Matches(list, @"Button Puzzle_ImageList_0000(\d\d)").Select(m => m.Groups[1].Value).ToArray();
+            Assert.Equal(new[] { "00", "01", "02", "03", "12", "13", "14", "15", "04", "05", "06", "07", "08", "09", "10", "11" }, order);
+            Assert.DoesNotContain("Icon_Lock", list.Substring(0, list.IndexOf("Puzzle_ImageList_000012")));
+            Assert.Equal(12, Regex.Matches(list, "Image Icon_Lock\n").Count);
+            Assert.Equal(12, Regex.Matches(Game_Play.Last_Screen(output), @"Button Control_Category\(Clone\)").Count);
         }
     }
 }
