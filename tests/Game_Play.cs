@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -58,9 +60,36 @@ public class Game_Play : IDisposable
         return nStart < 0 ? string.Empty : output.Substring(nStart);
     }
 
+    // Each `show`'s screen, in order.
+    public static string[] Screens(string output)
+    {
+        return output.Split("--- screen").Skip(1).ToArray();
+    }
+
+    public static string[] With(string[] first, params string[] more)
+    {
+        return first.Concat(more).ToArray();
+    }
+
     public string File_Text(string name)
     {
         return File.ReadAllText(Path.Combine(Data, name));
+    }
+
+    // The DB stand-in's file, and the only player's data in it (U/<id>).
+    public JObject Db()
+    {
+        return JObject.Parse(File_Text("firebase-db.json"));
+    }
+
+    public static JObject User(JObject db)
+    {
+        return (JObject)((JObject)db["U"]).Properties().Single().Value;
+    }
+
+    public JObject User()
+    {
+        return User(Db());
     }
 
     public void Dispose()

@@ -20,17 +20,6 @@ public class Tests_Phone
         "tap Control_Category(Clone)#0", "wait 1", "tap Puzzle_ImageList_000012", "wait 1", "tap Button_Yes", "wait 1", "tap Button_Back_List", "wait 1"
     };
 
-    static JObject User(Game_Play game)
-    {
-        JObject db = JObject.Parse(game.File_Text("firebase-db.json"));
-        return (JObject)((JObject)db["U"]).Properties().Single().Value;
-    }
-
-    static string[] Screens(string output)
-    {
-        return output.Split("--- screen").Skip(1).ToArray();
-    }
-
     [Fact]
     public void J8_Reward_Video_Gives_200_Coins_And_The_Reward_Popup_While_The_Music_Pauses()
     {
@@ -39,13 +28,13 @@ public class Tests_Phone
             string output = game.Play(From_Menu(Spend_All.Concat(new[] {
                 "tap Control_Category(Clone)#0", "wait 1", "tap Puzzle_ImageList_000013", "wait 1", "tap Button_Yes", "wait 0.5", "show",
                 "wait 1", "show", "tap Button_Close", "wait 1", "tap Button_Back_List", "wait 1", "show" }).ToArray()));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Assert.Contains("analytics VideoView_Yes\nad reward video shown\n", output);
             Assert.Contains("Text Text_Popup_Desc: 200", screens[0]);
             Assert.DoesNotContain("Sound BGM_", screens[0]);
             Assert.Contains("Sound BGM_0 volume 1", screens[1]);
             Assert.Contains("Text Text_HaveCoin: 200", screens[2]);
-            Assert.Equal(200, (int)User(game)["US"]["HC"]);
+            Assert.Equal(200, (int)game.User()["US"]["HC"]);
         }
     }
 
@@ -56,12 +45,12 @@ public class Tests_Phone
         {
             string output = game.Play(From_Menu("tap Control_Category(Clone)#11", "wait 1", "tap Control_ImageList(Clone)", "wait 1",
                 "pick tests/photo_wide.jpg", "tap Button_OpenAlbum", "wait 2", "show", "tap Button_Start", "wait 4", "show"));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Assert.Contains("Button Button_Start\n", screens[0]);
             Assert.Contains("analytics Puzzle_Create Count=1", output);
             Assert.Contains("analytics Game_Start Category=99 Puzzle=990000 Slice=4", output);
             Assert.Equal(16, Regex.Matches(screens[1], "Piece ").Count);
-            JObject user = User(game);
+            JObject user = game.User();
             Assert.Equal(200, (int)user["US"]["HC"]);
             Assert.Equal(1, (int)user["US"]["CP"]);
             Assert.True((bool)user["GS"]["CA"]["99"]["990000"]["I"]["O"]);
@@ -82,7 +71,7 @@ public class Tests_Phone
             Assert.DoesNotContain("Puzzle_ImageList_990000", Game_Play.Last_Screen(output));
             Assert.False(File.Exists(Path.Combine(game.Data, "1024_990000.jpg")));
             Assert.False(File.Exists(Path.Combine(game.Data, "256_990000.jpg")));
-            Assert.Null(User(game)["GS"]?["CA"]?["99"]);
+            Assert.Null(game.User()["GS"]?["CA"]?["99"]);
         }
     }
 
@@ -95,7 +84,7 @@ public class Tests_Phone
             string output = game.Play(From_Menu(album.Concat(new[] { "tap Button_OpenAlbum", "wait 1", "show", "tap Button_Back", "wait 1",
                 "tap Button_Back_List", "wait 1" }).Concat(Spend_All).Concat(album).Concat(new[] { "show", "tap Button_Get_Reward_Video", "wait 1",
                 "tap Button_Yes", "wait 1", "tap Button_Close", "wait 2", "show" }).ToArray()));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Assert.Contains("Button Button_OpenAlbum", screens[0]);
             Assert.Contains("Button Button_Start (off)", screens[0]);
             Assert.DoesNotContain("Puzzle_Create", output);
@@ -106,7 +95,7 @@ public class Tests_Phone
             Assert.Contains("ad reward video shown", output);
             Assert.Contains("Button Button_OpenAlbum", screens[2]);
             Assert.DoesNotContain("Button_Get_Reward_Video", screens[2]);
-            Assert.Equal(200, (int)User(game)["US"]["HC"]);
+            Assert.Equal(200, (int)game.User()["US"]["HC"]);
         }
     }
 
@@ -118,7 +107,7 @@ public class Tests_Phone
             string output = game.Play(From_Menu("tap Button_Option_Main", "wait 1", "tap DropDown_Language=1", "slide Slider_BGM 0.4",
                 "slide Slider_Effect 0.5", "tap Toggle_FloatingEffect", "tap Button_Skin_1", "tap Button_MoreGames", "tap Button_RateGame", "show",
                 "tap Button_Close_Setting", "wait 1", "tap Control_Category(Clone)#0", "wait 1", "tap Puzzle_ImageList_000000", "wait 1", "show"));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Assert.DoesNotContain("Button_ChangeConsent", screens[0]);
             Assert.Contains("OpenURL market://search?q=pub:Example Studio", output);
             Assert.Contains("OpenURL market://details?id=com.examplestudio.jigsawmaster&referrer=utm_source%3Drategame", output);
@@ -126,7 +115,7 @@ public class Tests_Phone
             Assert.Contains("Image Image_Star_0 swapped to icon_star", screens[1]);
 
             output = game.Play("wait 5", "show", "tap 640 360", "wait 3", "tap Button_Option_Main", "wait 1", "show");
-            screens = Screens(output);
+            screens = Game_Play.Screens(output);
             Assert.Contains("Text Text_Login_Continue: 계속하려면 탭하세요", screens[0]);
             Assert.Contains("Dropdown DropDown_Language = 1 한국어", screens[1]);
             Assert.Contains("Slider Slider_BGM = 0.4", screens[1]);
@@ -146,7 +135,7 @@ public class Tests_Phone
             string output = game.Play(From_Menu(new[] { "tap Button_Option_Main", "wait 1", "show", "tap Button_ChangeConsent", "wait 1",
                 "tap Button_Close_Setting", "wait 1" }.Concat(Spend_All).Concat(new[] { "tap Control_Category(Clone)#0", "wait 1",
                 "tap Puzzle_ImageList_000013", "wait 1", "tap Button_Yes", "wait 1" }).ToArray()));
-            Assert.Contains("Button Button_ChangeConsent", Screens(output)[0]);
+            Assert.Contains("Button Button_ChangeConsent", Game_Play.Screens(output)[0]);
             Assert.Contains("consent form: NON_PERSONALIZED,true", output);
             Assert.Contains("ad reward video shown (non-personalized)", output);
         }
@@ -161,7 +150,7 @@ public class Tests_Phone
                 "tap Button_Option_Main", "wait 1", "slide Slider_Effect 0.5", "show", "slide Slider_Effect 0", "slide Slider_BGM 0.4", "wait 1.1",
                 "tap Button_Theme", "show", "tap Button_Close_Setting", "wait 1", "tap Control_Category(Clone)#0", "wait 1",
                 "tap Puzzle_ImageList_000000", "wait 1", "tap Button_Start", "wait 0.5", "show", "wait 1", "show");
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Assert.Contains("Sound BGM_3 volume 1", screens[0]);
             Assert.Matches(@"Sound BGM_0 volume 0\.\d+\nSound BGM_3 volume 0\.\d+", screens[1]);
             Assert.Contains("Sound Effect_8 volume 0.5", screens[2]);
@@ -187,7 +176,7 @@ public class Tests_Phone
             string output = game.Play("wait 5", "tap 640 360", "wait 1", "key Escape", "wait 0.5", "show", "tap Button_Banner", "wait 3", "show",
                 "tap Button_No", "wait 1", "tap Control_Category(Clone)#0", "wait 1", "tap Puzzle_ImageList_000000", "wait 1", "tap Button_Start",
                 "wait 4", "show", "key Escape", "wait 1", "show");
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Assert.Contains("Text Text_AppName: Mahjong Master\nText Text_AppDesc: Play our other game\nImage Image_Action\nButton Button_Banner", screens[0]);
             Assert.Contains("OpenURL market://details?id=com.velvobex.mahjongmaster&referrer=utm_source=jigsawpuzzlemaster&utm_campaign=Native_Advanced_Exit", output);
             Assert.DoesNotContain("Mahjong Master", screens[1]);
@@ -209,7 +198,7 @@ public class Tests_Phone
         {
             string output = game.Play(From_Menu(Spend_All.Concat(new[] { "tap Control_Category(Clone)#0", "wait 1", "tap Puzzle_ImageList_000012",
                 "wait 1", "tap Button_Start", "wait 4", "key Escape", "wait 1", "tap Button_MainMenu", "wait 3", "tap Button_PlayPrevGame" }).ToArray()));
-            string id = ((JProperty)User(game).Parent).Name;
+            string id = ((JProperty)game.User().Parent).Name;
             string[] lines = output.Split('\n').Where(l => l.StartsWith("analytics ")).ToArray();
             string[] expected =
             {

@@ -18,13 +18,8 @@ public class Tests_Play
 
     static readonly string[] To_Puzzle = { "wait 5", "tap 640 360", "wait 3", "tap Button_Close", "wait 2",
         "tap Control_Category(Clone)#3", "wait 1", "tap Puzzle_ImageList_030001", "wait 2" };
-    static readonly string[] Start = With(To_Puzzle, "tap Button_Start", "wait 6");
+    static readonly string[] Start = Game_Play.With(To_Puzzle, "tap Button_Start", "wait 6");
     static Dictionary<string, Piece> s_Fresh = null;
-
-    static string[] With(string[] first, params string[] more)
-    {
-        return first.Concat(more).ToArray();
-    }
 
     static string T(int x, int y)
     {
@@ -34,11 +29,6 @@ public class Tests_Play
     static string Drag(Vector2 from, Vector2 to)
     {
         return string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {3}", from.x, from.y, to.x, to.y);
-    }
-
-    static string[] Screens(string output)
-    {
-        return output.Split("--- screen").Skip(1).ToArray();
     }
 
     static float F(Match m, int n)
@@ -60,7 +50,7 @@ public class Tests_Play
     {
         if (s_Fresh == null)
             using (Game_Play scout = new Game_Play())
-                s_Fresh = Pieces(scout.Play(With(Start, "show")));
+                s_Fresh = Pieces(scout.Play(Game_Play.With(Start, "show")));
         return s_Fresh;
     }
 
@@ -71,7 +61,7 @@ public class Tests_Play
         {
             foreach (string file in Directory.GetFiles(game.Data))
                 File.Copy(file, Path.Combine(scout.Data, Path.GetFileName(file)), true);
-            return Pieces(scout.Play(With(commands, "show")));
+            return Pieces(scout.Play(Game_Play.With(commands, "show")));
         }
     }
 
@@ -90,20 +80,14 @@ public class Tests_Play
         Assert.True(Vector2.Distance(expected, actual) < 0.1f, expected + " != " + actual);
     }
 
-    static JObject User(Game_Play game)
-    {
-        JObject db = JObject.Parse(game.File_Text("firebase-db.json"));
-        return (JObject)((JObject)db["U"]).Properties().Single().Value;
-    }
-
     [Fact]
     public void J9_Setup_Shows_Size_Stars_Bonus_And_Downloads_The_Image()
     {
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(With(To_Puzzle.Take(8).ToArray(), "show", "wait 2", "show",
+            string output = game.Play(Game_Play.With(To_Puzzle.Take(8).ToArray(), "show", "wait 2", "show",
                 "slide Slider_Slice_Size 4", "show", "slide Slider_Slice_Size 8", "show"));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Assert.Contains("Button Button_Start (off)", screens[0]);
             Assert.Contains("Slider DownloadProgress = 0", screens[0]);
             Assert.Contains("Button Button_Start\n", screens[1]);
@@ -130,10 +114,10 @@ public class Tests_Play
         Vector2 vFree = new Vector2(640, 360);
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(With(Start, "show", Drag(start[T(1, 0)].At, vJoin), "wait 1", "show",
+            string output = game.Play(Game_Play.With(Start, "show", Drag(start[T(1, 0)].At, vJoin), "wait 1", "show",
                 Drag(start[T(0, 0)].At, vFree), "wait 1", "show",
                 Drag(vFree, start[T(0, 0)].Place + new Vector2(8, -8)), "wait 1", "show"));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Assert.Equal(16, Pieces(screens[0]).Count);
             Assert.True(start.Values.All(p => p.At.x < start[T(0, 0)].Place.x - fSlice / 2 || p.At.x > start[T(3, 0)].Place.x + fSlice / 2));
 
@@ -172,9 +156,9 @@ public class Tests_Play
         Vector2 vPlace = Fresh()[T(0, 0)].Place, vCenter = new Vector2(640, 360);
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(With(Start, "pinch 640 360 2", "wait 0.5", "show", "drag 640 700 700 650", "wait 0.5", "show",
+            string output = game.Play(Game_Play.With(Start, "pinch 640 360 2", "wait 0.5", "show", "drag 640 700 700 650", "wait 0.5", "show",
                 "tap 640 700", "tap 640 700", "wait 0.5", "show"));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Vector2 vZoomed = vCenter + (vPlace - vCenter) * 2;
             Near(vZoomed, Pieces(screens[0])[T(0, 0)].Place);
             Near(vZoomed + new Vector2(60, -50), Pieces(screens[1])[T(0, 0)].Place);
@@ -187,12 +171,12 @@ public class Tests_Play
     {
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(With(Start, "show", "tap Button_Setting", "wait 1", "show",
+            string output = game.Play(Game_Play.With(Start, "show", "tap Button_Setting", "wait 1", "show",
                 "tap Button_Hint", "wait 1", "tap Button_ShowSide", "show", "tap Button_ShowSide", "tap Button_Shuffle", "wait 1.5", "show",
                 "tap Button_Preview", "show", "tap Button_Preview", "tap Button_Float_Preview", "wait 1", "show",
                 "drag Floating_Preview 100 -50", "drag Button_Sizer 400 -400", "show", "drag Button_Sizer -400 400", "show",
                 "drag Button_Sizer -50 -60", "show", "tap Button_Float_Close", "wait 1", "show"));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Assert.DoesNotContain("Button_Hint", screens[0]);
             Assert.Contains("Button Button_Hint", screens[1]);
 
@@ -222,7 +206,7 @@ public class Tests_Play
     {
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(With(Start, "tap Button_Setting", "wait 1", "tap Button_Pause", "wait 1", "show", "wait 60",
+            string output = game.Play(Game_Play.With(Start, "tap Button_Setting", "wait 1", "tap Button_Pause", "wait 1", "show", "wait 60",
                 "key Escape", "wait 20", "key Escape", "wait 1", "tap Button_MainMenu", "wait 3", "show"));
             Assert.Contains("Button Button_Resume", output);
             Assert.Contains("Text Text_Title: Previous Puzzle", Game_Play.Last_Screen(output));
@@ -236,10 +220,10 @@ public class Tests_Play
     {
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(With(With(Start, Place_All(Fresh())), "wait 2", "show", "wait 10", "show",
+            string output = game.Play(Game_Play.With(Game_Play.With(Start, Place_All(Fresh())), "wait 2", "show", "wait 10", "show",
                 "tap Button_Share", "wait 1", "tap Button_Exit", "wait 3", "show"));
-            string[] screens = Screens(output);
-            double fFirst = (double)User(game)["GS"]["CA"]["03"]["030001"]["SL"]["04"]["R"];
+            string[] screens = Game_Play.Screens(output);
+            double fFirst = (double)game.User()["GS"]["CA"]["03"]["030001"]["SL"]["04"]["R"];
             string time = string.Format("00:00:{0:00}", (int)fFirst);
             Assert.DoesNotContain("Text_PlayTime: " + time, screens[0]);
             foreach (string text in new[] { "Text_PlayTime: " + time, "Image Icon_Clear_Star_0", "Text_ClearBonus: 8", "Text_FirstClear: 100", "Button Button_Exit\n" })
@@ -248,18 +232,18 @@ public class Tests_Play
             Assert.Equal("[16]Piece Puzzle Clear! " + time + "\nhttps://puzzle-share.example/link", game.File_Text("share.txt"));
             Assert.True(File.Exists(Path.Combine(game.Data, "share.png")));
             Assert.Contains("Text Text_HaveCoin: 408", screens[2]);
-            Assert.Equal(408, (int)User(game)["US"]["HC"]);
+            Assert.Equal(408, (int)game.User()["US"]["HC"]);
 
             // again, slower: the clear bonus only, the best time stays; Escape leaves the cleared game
             string[] again = { "wait 5", "tap 640 360", "wait 3", "tap Control_Category(Clone)#3", "wait 1", "tap Puzzle_ImageList_030001", "wait 2", "show", "tap Button_Start", "wait 16" };
-            output = game.Play(With(With(again, Place_All(Scout(game, again))), "wait 12", "show", "key Escape", "wait 3", "show"));
-            screens = Screens(output);
+            output = game.Play(Game_Play.With(Game_Play.With(again, Place_All(Scout(game, again))), "wait 12", "show", "key Escape", "wait 3", "show"));
+            screens = Game_Play.Screens(output);
             Assert.Contains("Text_BestClear_Time: " + time, screens[0]);
             Assert.Contains("Image Obj_Check_FirstClear", screens[0]);
             Assert.Contains("Text_ClearBonus: 8", screens[1]);
             Assert.DoesNotContain("Text_FirstClear", screens[1]);
             Assert.Contains("Text Text_HaveCoin: 416", screens[2]);
-            JObject user = User(game);
+            JObject user = game.User();
             Assert.Equal(416, (int)user["US"]["HC"]);
             Assert.Equal(fFirst, (double)user["GS"]["CA"]["03"]["030001"]["SL"]["04"]["R"]);
             Assert.Equal(2, (int)user["GS"]["CA"]["03"]["030001"]["SL"]["04"]["C"]);
@@ -273,10 +257,10 @@ public class Tests_Play
         Vector2 vJoin = start[T(0, 0)].At + new Vector2(Slice(start), 0), vFree = new Vector2(640, 300);
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(With(Start, Drag(start[T(1, 0)].At, vJoin), Drag(start[T(2, 1)].At, start[T(2, 1)].Place), "wait 1", "show",
+            string output = game.Play(Game_Play.With(Start, Drag(start[T(1, 0)].At, vJoin), Drag(start[T(2, 1)].At, start[T(2, 1)].Place), "wait 1", "show",
                 "key Escape", "wait 1", "tap Button_MainMenu", "wait 3", "show", "tap Button_PlayPrevGame", "wait 6", "show",
                 Drag(start[T(3, 3)].At, new Vector2(700, 150)), "wait 6"));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Dictionary<string, Piece> left = Pieces(screens[0]);
             Assert.Contains("Text Text_Title: Previous Puzzle", screens[1]);
             Assert.Contains("Button Puzzle_ImageList_030001", screens[1]);
@@ -288,7 +272,7 @@ public class Tests_Play
             }
 
             output = game.Play("wait 5", "tap 640 360", "wait 3", "tap Button_PlayPrevGame", "wait 6", "show", Drag(left[T(0, 0)].At, vFree), "wait 1", "show");
-            screens = Screens(output);
+            screens = Game_Play.Screens(output);
             Dictionary<string, Piece> restarted = Pieces(screens[0]);
             Near(new Vector2(700, 150), restarted[T(3, 3)].At);
             Assert.True(restarted[T(2, 1)].Placed);
@@ -304,12 +288,12 @@ public class Tests_Play
         Piece piece = start[T(1, 1)];
         Vector2 vBetween = piece.Place + new Vector2(Slice(start) * 0.29f, 0), vInside = piece.Place + new Vector2(Slice(start) * 0.2f, 0);
         using (Game_Play game = new Game_Play())
-            Assert.True(Pieces(game.Play(With(Start, Drag(piece.At, vBetween), "wait 1", "show")))[T(1, 1)].Placed);
+            Assert.True(Pieces(game.Play(Game_Play.With(Start, Drag(piece.At, vBetween), "wait 1", "show")))[T(1, 1)].Placed);
         using (Game_Play game = new Game_Play())
         {
             File.WriteAllText(Path.Combine(game.Data, "option.json"), "{\"Volume_BGM\":1,\"Volume_Effect\":1,\"IsFloatingEffect\":false,\"LaugnageCode\":\"en\",\"EnglishName\":\"English\"}");
             piece = Scout(game, Start)[T(1, 1)];
-            string output = game.Play(With(Start, Drag(piece.At, vBetween), "wait 1", "show", Drag(vBetween, vInside), "wait 1", "show"));
+            string output = game.Play(Game_Play.With(Start, Drag(piece.At, vBetween), "wait 1", "show", Drag(vBetween, vInside), "wait 1", "show"));
             Assert.False(Pieces(output.Substring(0, output.LastIndexOf("--- screen")))[T(1, 1)].Placed);
             Assert.True(Pieces(output)[T(1, 1)].Placed);
         }
@@ -324,10 +308,10 @@ public class Tests_Play
         using (Game_Play game = new Game_Play())
         {
             Vector2 vB = start[T(0, 1)].At, vDrop = start[T(0, 0)].At + vDown + new Vector2(5, 5);
-            string output = game.Play(With(Start, Drag(start[T(1, 0)].At, start[T(0, 0)].At + vRight), Drag(start[T(1, 1)].At, vB + vRight),
+            string output = game.Play(Game_Play.With(Start, Drag(start[T(1, 0)].At, start[T(0, 0)].At + vRight), Drag(start[T(1, 1)].At, vB + vRight),
                 Drag(vB, vDrop), "wait 1", "show", Drag(vDrop + vRight, vFree), "wait 1", "show",
                 Drag(vFree, start[T(1, 1)].Place + new Vector2(10, 0)), "wait 1", "show"));
-            string[] screens = Screens(output);
+            string[] screens = Game_Play.Screens(output);
             Dictionary<string, Piece> merged = Pieces(screens[0]);
             Near(merged[T(0, 1)].At - vDown, merged[T(0, 0)].At);
             Dictionary<string, Piece> moved = Pieces(screens[1]);
@@ -342,7 +326,7 @@ public class Tests_Play
     [Fact]
     public void Load_Links_Pieces_Saved_Side_By_Side_Even_In_12_x_12()
     {
-        string[] start = With(To_Puzzle, "slide Slider_Slice_Size 8", "tap Button_Start", "wait 6");
+        string[] start = Game_Play.With(To_Puzzle, "slide Slider_Slice_Size 8", "tap Button_Start", "wait 6");
         using (Game_Play game = new Game_Play())
         {
             Dictionary<string, Piece> pieces = Scout(game, start);
@@ -351,7 +335,7 @@ public class Tests_Play
                 && Mathf.Abs(p.At.x - pieces[T(x, y)].At.x) < fSlice && Mathf.Abs(p.At.y - pieces[T(x, y)].At.y) < fSlice);
             int n = Enumerable.Range(0, 11).First(i => isFree(i, 0) && isFree(i + 1, 0));
             Vector2 vLeft = pieces[T(n, 0)].At, vFree = new Vector2(640, 300);
-            string output = game.Play(With(start, Drag(pieces[T(n + 1, 0)].At, vLeft + new Vector2(fSlice, 0)), "wait 6", "key Escape", "wait 1",
+            string output = game.Play(Game_Play.With(start, Drag(pieces[T(n + 1, 0)].At, vLeft + new Vector2(fSlice, 0)), "wait 6", "key Escape", "wait 1",
                 "tap Button_MainMenu", "wait 3", "tap Button_PlayPrevGame", "wait 6", Drag(vLeft, vFree), "wait 1", "show"));
             Near(vFree + new Vector2(fSlice, 0), Pieces(output)[T(n + 1, 0)].At);
         }

@@ -12,11 +12,6 @@ public class Tests_Server
 {
     static readonly string[] To_Menu = { "wait 5", "tap 640 360", "wait 5" };
 
-    static JObject Db(Game_Play game)
-    {
-        return JObject.Parse(game.File_Text("firebase-db.json"));
-    }
-
     static void Save(Game_Play game, JObject db)
     {
         File.WriteAllText(Path.Combine(game.Data, "firebase-db.json"), db.ToString());
@@ -27,16 +22,11 @@ public class Tests_Server
         return JObject.Parse(File.ReadAllText(Path.Combine(Game_Play.Root, "stubs", "firebase", "seed.json")));
     }
 
-    static JObject User(JObject db)
-    {
-        return (JObject)((JObject)db["U"]).Properties().Single().Value;
-    }
-
     // Changes the only user's statistics (US) in the DB file before the next run.
     static void Set_Statistics(Game_Play game, object values)
     {
-        JObject db = Db(game);
-        ((JObject)User(db)["US"]).Merge(JObject.FromObject(values));
+        JObject db = game.Db();
+        ((JObject)Game_Play.User(db)["US"]).Merge(JObject.FromObject(values));
         Save(game, db);
     }
 
@@ -49,11 +39,6 @@ public class Tests_Server
     static string[] Items(string screen, string name)
     {
         return screen.Split("Button " + name + "\n").Skip(1).Select(s => s.Split("Button ")[0]).ToArray();
-    }
-
-    static string[] Then(string[] first, params string[] more)
-    {
-        return first.Concat(more).ToArray();
     }
 
     [Fact]
@@ -75,7 +60,7 @@ public class Tests_Server
         {
             game.Settings["JIGSAW_FACEBOOK"] = "fb1,Kim,kim@example.com";
             game.Play("wait 0.1", "tap Button_Facebook", "wait 5");
-            JObject user = User(Db(game));
+            JObject user = Game_Play.User(game.Db());
             Assert.Equal(700, (int)user["US"]["HC"]);
             Assert.Equal("Kim", (string)user["UI"]["N"]);
 
@@ -94,20 +79,20 @@ public class Tests_Server
         using (Game_Play game = new Game_Play())
         {
             game.Settings["JIGSAW_FACEBOOK"] = "fb1,Kim,kim@example.com";
-            string output = game.Play(Then(To_Menu, "tap Button_Close", "wait 1", "tap Button_LoginFacebook", "wait 1", "show",
+            string output = game.Play(Game_Play.With(To_Menu, "tap Button_Close", "wait 1", "tap Button_LoginFacebook", "wait 1", "show",
                 "tap Button_Yes", "wait 3", "show", "tap Button_Yes", "wait 2", "show"));
             string[] screens = output.Split("--- screen");
             Assert.Contains("Button Button_No", screens[1]);
             Assert.Contains("Text Text_Popup_Desc: 500", screens[2]);
             Assert.Contains("Text Text_HaveCoin: 800", screens[3]);
-            JObject user = User(Db(game));
+            JObject user = Game_Play.User(game.Db());
             Assert.Equal("fb1", (string)user["UI"]["ID"]);
             Assert.True((bool)user["US"]["GLR"]);
 
-            output = game.Play(Then(To_Menu, "show"));
+            output = game.Play(Game_Play.With(To_Menu, "show"));
             Assert.DoesNotContain("Text_Popup_Desc: 500", output);
             Assert.Contains("Text Text_HaveCoin: 800", Game_Play.Last_Screen(output));
-            Assert.Equal(800, (int)User(Db(game))["US"]["HC"]);
+            Assert.Equal(800, (int)Game_Play.User(game.Db())["US"]["HC"]);
         }
     }
 
@@ -118,11 +103,11 @@ public class Tests_Server
         {
             game.Play("wait 5");
             Set_Statistics(game, new { LT = Ms(DateTime.Now.AddDays(-1)), CL = 1 });
-            string screen = Game_Play.Last_Screen(game.Play(Then(To_Menu, "show")));
+            string screen = Game_Play.Last_Screen(game.Play(Game_Play.With(To_Menu, "show")));
             Assert.Contains("Text Text_HaveCoin: 350", screen);
             Assert.Single(Regex.Matches(screen, "Image Image_Check\\(Clone\\)"));
             Assert.Contains("Button Button_Close", screen);
-            Assert.Equal(2, (int)User(Db(game))["US"]["CL"]);
+            Assert.Equal(2, (int)Game_Play.User(game.Db())["US"]["CL"]);
         }
     }
 
@@ -131,7 +116,7 @@ public class Tests_Server
     {
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(Then(To_Menu, "tap Button_Close", "wait 1", "show", "tap Button_Notice", "wait 1", "show"));
+            string output = game.Play(Game_Play.With(To_Menu, "tap Button_Close", "wait 1", "show", "tap Button_Notice", "wait 1", "show"));
             string menu = output.Split("--- screen")[1];
             string[] categories = Items(menu, "Control_Category(Clone)");
             Assert.Equal(12, categories.Length);
@@ -144,13 +129,13 @@ public class Tests_Server
             Assert.Contains("Text Text_Popup_Desc: Welcome to Jigsaw Puzzle Master!", notice);
             Assert.DoesNotContain("Button Button_Yes", notice);
 
-            JObject db = Db(game);
+            JObject db = game.Db();
             db["SI"]["GV"] = 132;
             Save(game, db);
-            output = game.Play(Then(To_Menu, "tap Button_Notice", "wait 1", "show", "tap Button_Yes", "wait 1"));
+            output = game.Play(Game_Play.With(To_Menu, "tap Button_Notice", "wait 1", "show", "tap Button_Yes", "wait 1"));
             Assert.Contains("Button Button_Yes", Game_Play.Last_Screen(output));
             Assert.Contains("OpenURL market://details?id=com.examplestudio.jigsawmaster", output);
-            Assert.Equal(1, (int)User(Db(game))["US"]["RN"]);
+            Assert.Equal(1, (int)Game_Play.User(game.Db())["US"]["RN"]);
         }
     }
 
@@ -159,7 +144,7 @@ public class Tests_Server
     {
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(Then(To_Menu, "tap Button_Close", "wait 1", "tap Control_Category(Clone)#0", "wait 1",
+            string output = game.Play(Game_Play.With(To_Menu, "tap Button_Close", "wait 1", "tap Control_Category(Clone)#0", "wait 1",
                 "tap Puzzle_ImageList_000004", "wait 1", "show", "tap Button_Yes", "wait 2", "show", "tap Puzzle_ImageList_000005", "wait 1", "show"));
             string[] screens = output.Split("--- screen");
             Assert.Contains("Text Text_Popup_Title: Unlock Puzzle", screens[1]);
@@ -167,7 +152,7 @@ public class Tests_Server
             Assert.DoesNotContain("Icon_Lock", Items(screens[2], "Puzzle_ImageList_000004")[0]);
             Assert.DoesNotContain("Unlock Puzzle", screens[3]);
             Assert.Contains("Button Button_Close", screens[3]);
-            JObject user = User(Db(game));
+            JObject user = Game_Play.User(game.Db());
             Assert.Equal(0, (int)user["US"]["HC"]);
             Assert.True((bool)user["GS"]["CA"]["00"]["000004"]["I"]["O"]);
         }
@@ -180,12 +165,12 @@ public class Tests_Server
         {
             game.Play("wait 5");
             Set_Statistics(game, new { HC = 0 });
-            string output = game.Play(Then(To_Menu, "tap Control_Category(Clone)#0", "wait 1", "tap Puzzle_ImageList_000004", "wait 1",
+            string output = game.Play(Game_Play.With(To_Menu, "tap Control_Category(Clone)#0", "wait 1", "tap Puzzle_ImageList_000004", "wait 1",
                 "tap Button_Yes", "wait 3", "show", "tap Button_Close", "wait 2", "tap Puzzle_ImageList_000005", "wait 1",
                 "tap Button_Yes", "wait 3", "tap Button_Close", "wait 2", "tap Button_Back_List", "wait 1", "show"));
             Assert.Contains("Text Text_Popup_Desc: 200", output.Split("--- screen")[1]);
             Assert.Contains("Text Text_HaveCoin: 400", Game_Play.Last_Screen(output));
-            Assert.Equal(400, (int)User(Db(game))["US"]["HC"]);
+            Assert.Equal(400, (int)Game_Play.User(game.Db())["US"]["HC"]);
         }
     }
 
@@ -200,7 +185,7 @@ public class Tests_Server
             game.Play("wait 5");
             Assert.False(File.Exists(Path.Combine(game.Data, "questdata.dat")));
 
-            db = Db(game);
+            db = game.Db();
             db["SI"]["QV"] = 2;
             Save(game, db);
             game.Play("wait 5");
@@ -220,9 +205,9 @@ public class Tests_Server
                 ""User_Statistics"": { ""Have_Coin"": 1234, ""Login_Count"": 40, ""Play"": 12, ""Last_Login_Day_TimeStamp"": 1500000000000 },
                 ""Game_Statistics"": { ""Category"": { ""00"": { ""000004"": { ""Info"": { ""Open"": true }, ""Slice"": { ""04"": { ""BestTime"": 30.5 } } } } } } } } }");
             Save(game, db);
-            string output = game.Play(Then(To_Menu, "show"));
+            string output = game.Play(Game_Play.With(To_Menu, "show"));
             Assert.Contains("Text Text_HaveCoin: 1,334", Game_Play.Last_Screen(output));
-            JObject user = User(Db(game));
+            JObject user = Game_Play.User(game.Db());
             Assert.Equal(41, (int)user["US"]["LC"]);
             Assert.Equal(12, (int)user["US"]["P"]);
             Assert.Equal(1500000000000, (long)user["UI"]["CT"]);
@@ -241,14 +226,14 @@ public class Tests_Server
             DateTime lastYear = new DateTime(DateTime.Today.Year - 1, 1, 1, 12, 0, 0).AddDays(DateTime.Today.DayOfYear - 1);
             Set_Statistics(game, new { LT = Ms(lastYear), MT = Ms(lastYear), CL = 3, DC = 5 });
             game.Play("wait 5");
-            JObject us = (JObject)User(Db(game))["US"];
+            JObject us = (JObject)Game_Play.User(game.Db())["US"];
             Assert.Equal(6, (int)us["DC"]);
             Assert.Equal(1, (int)us["CL"]);
             Assert.True((long)us["MT"] > Ms(DateTime.Today));
 
             Set_Statistics(game, new { LT = Ms(lastYear.AddDays(-1)), CL = 3 });
             game.Play("wait 5");
-            Assert.Equal(1, (int)User(Db(game))["US"]["CL"]);
+            Assert.Equal(1, (int)Game_Play.User(game.Db())["US"]["CL"]);
         }
     }
 

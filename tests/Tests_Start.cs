@@ -7,12 +7,6 @@ using Xunit;
 // J1 title, J2 guest login: the program as a player starts it.
 public class Tests_Start
 {
-    static JObject Only_User(Game_Play game)
-    {
-        JObject db = JObject.Parse(game.File_Text("firebase-db.json"));
-        return (JObject)((JObject)db["U"]).Properties().Single().Value;
-    }
-
     [Fact]
     public void J1_Title_Shows_Version_And_Downloads_Missing_Thumbnails()
     {
@@ -46,14 +40,14 @@ public class Tests_Start
         {
             string output = game.Play("wait 5", "show");
             Assert.Contains("Text Text_Login_Continue: Tap to continue", Game_Play.Last_Screen(output));
-            JObject user = Only_User(game);
+            JObject user = game.User();
             Assert.Equal(200, (int)user["US"]["HC"]);
             Assert.Equal(1, (int)user["US"]["LC"]);
             string id = (string)user["UI"]["ID"];
 
             output = game.Play("wait 5", "tap 640 360", "wait 3", "show");
             Assert.Contains("Text Text_HaveCoin: 200", Game_Play.Last_Screen(output));
-            user = Only_User(game);
+            user = game.User();
             Assert.Equal(2, (int)user["US"]["LC"]);
             Assert.Equal(1, (int)user["US"]["DC"]);
             Assert.Equal(id, (string)user["UI"]["ID"]);
