@@ -13,9 +13,7 @@ namespace GoogleMobileAds.Api
     {
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdClosed;
-        public event EventHandler<EventArgs> OnAdLeavingApplication;
 
         bool loaded, destroyed;
         AdRequest request;
@@ -43,8 +41,6 @@ namespace GoogleMobileAds.Api
                 return;
             loaded = false;
             Console.WriteLine("ad interstitial shown" + request.Served);
-            if (OnAdOpening != null)
-                OnAdOpening(this, EventArgs.Empty);
             MainThreadQueue.Later(() =>
             {
                 if (!destroyed && OnAdClosed != null)
