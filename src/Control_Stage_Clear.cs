@@ -142,5 +142,5 @@ public class Control_Stage_Clear : MonoBehaviour {
 
 public enum PuzzleCategory
 {
-    Event = 10,
+    Event = 99,
 }

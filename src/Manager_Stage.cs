@@ -946,6 +946,7 @@ public class Manager_Stage : MonoBehaviour
 			RectTrans_Panel_Clear.anchoredPosition = new Vector2(RectTrans_Panel_Clear.sizeDelta.x, 0);
 		}
 		Obj_Game_Root.transform.localPosition = Vector3.zero;
+		Obj_Game_Root.transform.localScale = Vector3.one;
 		State = State_Stage.None;
 		for (int i = 0; i < List_UnitTiles.Count; ++i)
 		{

@@ -43,15 +43,18 @@ public class Tests_Phone
     {
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(From_Menu("tap Control_Category(Clone)#11", "wait 1", "tap Control_ImageList(Clone)", "wait 1",
-                "pick tests/photo_wide.jpg", "tap Button_OpenAlbum", "wait 2", "show", "tap Button_Start", "wait 4", "show"));
+            string[] play = From_Menu("tap Control_Category(Clone)#11", "wait 1", "tap Control_ImageList(Clone)", "wait 1",
+                "pick tests/photo_wide.jpg", "tap Button_OpenAlbum", "wait 2", "show", "tap Button_Start", "wait 4", "show");
+            string output = game.Play(Game_Play.With(Game_Play.With(play, Tests_Play.Place_All(Tests_Play.Scout(game, play))), "wait 12", "show"));
             string[] screens = Game_Play.Screens(output);
             Assert.Contains("Button Button_Start\n", screens[0]);
             Assert.Contains("analytics Puzzle_Create Count=1", output);
             Assert.Contains("analytics Game_Start Category=99 Puzzle=990000 Slice=4", output);
             Assert.Equal(16, Regex.Matches(screens[1], "Piece ").Count);
             JObject user = game.User();
-            Assert.Equal(200, (int)user["US"]["HC"]);
+            Assert.Contains("Text_ClearBonus: 8", screens[2]);
+            Assert.Contains("Text_FirstClear: 20", screens[2]);
+            Assert.Equal(300 - 100 + 8 + 20, (int)user["US"]["HC"]);
             Assert.Equal(1, (int)user["US"]["CP"]);
             Assert.True((bool)user["GS"]["CA"]["99"]["990000"]["I"]["O"]);
 
@@ -71,7 +74,7 @@ public class Tests_Phone
             Assert.DoesNotContain("Puzzle_ImageList_990000", Game_Play.Last_Screen(output));
             Assert.False(File.Exists(Path.Combine(game.Data, "1024_990000.jpg")));
             Assert.False(File.Exists(Path.Combine(game.Data, "256_990000.jpg")));
-            Assert.Null(game.User()["GS"]?["CA"]?["99"]);
+            Assert.Null(game.User()["GS"]["CA"]["99"]["990000"]["I"]);
         }
     }
 
@@ -131,12 +134,14 @@ public class Tests_Phone
     {
         using (Game_Play game = new Game_Play())
         {
-            game.Settings["JIGSAW_CONSENT"] = "NON_PERSONALIZED,true";
+            game.Settings["JIGSAW_CONSENT"] = "None,true,NON_PERSONALIZED";
             string output = game.Play(From_Menu(new[] { "tap Button_Option_Main", "wait 1", "show", "tap Button_ChangeConsent", "wait 1",
                 "tap Button_Close_Setting", "wait 1" }.Concat(Spend_All).Concat(new[] { "tap Control_Category(Clone)#0", "wait 1",
                 "tap Puzzle_ImageList_000013", "wait 1", "tap Button_Yes", "wait 1" }).ToArray()));
             Assert.Contains("Button Button_ChangeConsent", Game_Play.Screens(output)[0]);
-            Assert.Contains("consent form: NON_PERSONALIZED,true", output);
+            Assert.Single(Regex.Matches(output.Substring(0, output.IndexOf("--- screen")), "consent form: NON_PERSONALIZED,true\n"));
+            Assert.Equal(2, Regex.Matches(output, "consent form: ").Count);
+            Assert.Equal((int)ConsentStatus.NON_PERSONALIZED, (int)JObject.Parse(game.File_Text("userinfo.json"))["ConsentStatus"]);
             Assert.Contains("ad reward video shown (non-personalized)", output);
         }
     }

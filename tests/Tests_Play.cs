@@ -10,7 +10,7 @@ using Xunit;
 // J9 setup, J10 play, J11 tools, J12 pause, J13 clear, J14 resume; the board's rules: snapping, groups, links at load.
 public class Tests_Play
 {
-    class Piece
+    internal class Piece
     {
         public Vector2 At, Place;
         public bool Placed;
@@ -55,7 +55,7 @@ public class Tests_Play
     }
 
     // Where these commands leave the pieces, played on a copy of the game's data.
-    static Dictionary<string, Piece> Scout(Game_Play game, string[] commands)
+    internal static Dictionary<string, Piece> Scout(Game_Play game, string[] commands)
     {
         using (Game_Play scout = new Game_Play())
         {
@@ -70,7 +70,7 @@ public class Tests_Play
         return pieces[T(1, 0)].Place.x - pieces[T(0, 0)].Place.x;
     }
 
-    static string[] Place_All(Dictionary<string, Piece> pieces)
+    internal static string[] Place_All(Dictionary<string, Piece> pieces)
     {
         return pieces.Values.Select(p => Drag(p.At, p.Place)).ToArray();
     }
@@ -220,8 +220,11 @@ public class Tests_Play
     {
         using (Game_Play game = new Game_Play())
         {
-            string output = game.Play(Game_Play.With(Game_Play.With(Start, Place_All(Fresh())), "wait 2", "show", "wait 10", "show",
-                "tap Button_Share", "wait 1", "tap Button_Exit", "wait 3", "show"));
+            // a clear, Exit, then the same puzzle again in the same run, slower: the board at its size again, the clear bonus only, the best time stays; Escape leaves the cleared game
+            string[] again = Game_Play.With(Game_Play.With(Start, Place_All(Fresh())), "wait 2", "show", "wait 10", "show",
+                "tap Button_Share", "wait 1", "tap Button_Exit", "wait 3", "show",
+                "tap Control_Category(Clone)#3", "wait 1", "tap Puzzle_ImageList_030001", "wait 2", "show", "tap Button_Start", "wait 16", "show");
+            string output = game.Play(Game_Play.With(Game_Play.With(again, Place_All(Scout(game, again))), "wait 12", "show", "key Escape", "wait 3", "show"));
             string[] screens = Game_Play.Screens(output);
             double fFirst = (double)game.User()["GS"]["CA"]["03"]["030001"]["SL"]["04"]["R"];
             string time = string.Format("00:00:{0:00}", (int)fFirst);
@@ -232,17 +235,13 @@ public class Tests_Play
             Assert.Equal("[16]Piece Puzzle Clear! " + time + "\nhttps://puzzle-share.example/link", game.File_Text("share.txt"));
             Assert.True(File.Exists(Path.Combine(game.Data, "share.png")));
             Assert.Contains("Text Text_HaveCoin: 408", screens[2]);
-            Assert.Equal(408, (int)game.User()["US"]["HC"]);
 
-            // again, slower: the clear bonus only, the best time stays; Escape leaves the cleared game
-            string[] again = { "wait 5", "tap 640 360", "wait 3", "tap Control_Category(Clone)#3", "wait 1", "tap Puzzle_ImageList_030001", "wait 2", "show", "tap Button_Start", "wait 16" };
-            output = game.Play(Game_Play.With(Game_Play.With(again, Place_All(Scout(game, again))), "wait 12", "show", "key Escape", "wait 3", "show"));
-            screens = Game_Play.Screens(output);
-            Assert.Contains("Text_BestClear_Time: " + time, screens[0]);
-            Assert.Contains("Image Obj_Check_FirstClear", screens[0]);
-            Assert.Contains("Text_ClearBonus: 8", screens[1]);
-            Assert.DoesNotContain("Text_FirstClear", screens[1]);
-            Assert.Contains("Text Text_HaveCoin: 416", screens[2]);
+            Assert.Contains("Text_BestClear_Time: " + time, screens[3]);
+            Assert.Contains("Image Obj_Check_FirstClear", screens[3]);
+            Assert.Equal(Slice(Fresh()), Slice(Pieces(screens[4])), 2);
+            Assert.Contains("Text_ClearBonus: 8", screens[5]);
+            Assert.DoesNotContain("Text_FirstClear", screens[5]);
+            Assert.Contains("Text Text_HaveCoin: 416", screens[6]);
             JObject user = game.User();
             Assert.Equal(416, (int)user["US"]["HC"]);
             Assert.Equal(fFirst, (double)user["GS"]["CA"]["03"]["030001"]["SL"]["04"]["R"]);

@@ -36,11 +36,16 @@ namespace UnityEngine
                     return new AndroidJavaObject("com.quadatro.consent.PluginAdmobConsent");
                 case "com.quadatro.consent.PluginAdmobConsent.setContext":
                 case "com.quadatro.consent.PluginAdmobConsent.Load_ConsentForm":
-                    string status = Environment.GetEnvironmentVariable("JIGSAW_CONSENT");
-                    if (string.IsNullOrEmpty(status))
-                        status = "PERSONALIZED,false";
+                    // JIGSAW_CONSENT is STATUS,isEEA[,CHOICE]: start-up answers the status, the form the player's choice.
+                    string[] consent = (Environment.GetEnvironmentVariable("JIGSAW_CONSENT") ?? "").Split(',');
+                    if (consent.Length < 2)
+                        consent = new[] { "PERSONALIZED", "false" };
+                    string status = consent[0] + "," + consent[1];
                     if (name == "Load_ConsentForm")
+                    {
+                        status = (consent.Length > 2 ? consent[2] : "PERSONALIZED") + "," + consent[1];
                         Console.WriteLine("consent form: " + status);     // the form on the screen, and the player's answer
+                    }
                     MainThreadQueue.Later(() => UnitySendMessage("AdmobConsent", "Recv_ConsentStatus", status));
                     return null;
             }
