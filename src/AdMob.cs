@@ -310,6 +310,7 @@ public class AdMob : MonoBehaviour
         DebugLog("ShowRewardBasedVideo_Download : " + sender.name);
         RewardSender = sender;
         IsGetRewarded = false;
+        IsRewardVideo_Rewarded = false;
         if (adRewardVideo.IsLoaded())
         {
             Manager_Sound.Instance.PauseBGM(true);
@@ -337,6 +338,7 @@ public class AdMob : MonoBehaviour
     int nRewardFailCount = 0;
     bool IsRewardVideo_Close = false;
     bool IsRewardVideo_Start = false;
+    bool IsRewardVideo_Rewarded = false;
     private void HandleRewardBasedVideoLoaded(object sender, System.EventArgs args)
     {
         DebugLog("RewardVideo : Loaded!");
@@ -366,7 +368,8 @@ public class AdMob : MonoBehaviour
         if (IsGetRewarded == false)
         {
             // 비디오 광고를 끝까지 기다림.
-            RewardSender.SendMessage("GetReward");
+            if (IsRewardVideo_Rewarded)
+                RewardSender.SendMessage("GetReward");
             Manager_Sound.Instance.PauseBGM(false);
             Invoke("Load_RewardAD", 1.0f);
             IsGetRewarded = true;
@@ -387,6 +390,7 @@ public class AdMob : MonoBehaviour
         double amount = args.Amount;
 
         DebugLog("RewardVideo : rewarded - " + amount.ToString() + " " + type);
+        IsRewardVideo_Rewarded = true;
         IsRewardVideo_Close = true;
     }
 

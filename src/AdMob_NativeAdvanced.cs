@@ -368,7 +368,8 @@ public class AdMob_NativeAdvanced : MonoBehaviour
         List<GameObject> List = new List<GameObject>();
 
         Texture2D tex2D = ContentsAD.GetImageTextures()[0];
-        ADImage.texture = tex2D;
+        RawImage ADRawImage = ADImage != null ? ADImage : ADIcon;
+        ADRawImage.texture = tex2D;
 
         Debug.LogFormat("ADTex Size : {0}, {1}", tex2D.width, tex2D.height);
         float width = 0;
@@ -376,7 +377,7 @@ public class AdMob_NativeAdvanced : MonoBehaviour
         float width2 = 0;
 
         Debug.Log(name + "-na 1");
-        LayoutElement le = ADImage.GetComponent<LayoutElement>();
+        LayoutElement le = ADRawImage.GetComponent<LayoutElement>();
 
         Debug.Log(name + "-na 2");
         bool fillheight = FixHeight;
@@ -387,31 +388,31 @@ public class AdMob_NativeAdvanced : MonoBehaviour
         if (fillheight)
         {
             Debug.Log("Contents : " + name + "-na 3");
-            height = ADImage.rectTransform.rect.height;
+            height = ADRawImage.rectTransform.rect.height;
             width = (float)tex2D.width / tex2D.height;
             width2 = height * width;
             if (le != null)
             {
                 le.minWidth = width2;
             }
-            ADImage.rectTransform.sizeDelta = new Vector2(width2, height);
+            ADRawImage.rectTransform.sizeDelta = new Vector2(width2, height);
         }
         else
         {
             Debug.Log(name + "-na 4");
-            width2 = ADImage.rectTransform.rect.width;
+            width2 = ADRawImage.rectTransform.rect.width;
             width = (float)tex2D.height / tex2D.width;
             height = width2 * width;
             if (le != null)
             {
                 le.minHeight = height;
             }
-            ADImage.rectTransform.sizeDelta = new Vector2(width2, height);
+            ADRawImage.rectTransform.sizeDelta = new Vector2(width2, height);
         }
 
         Debug.LogFormat("{0} ADImage Size : {1}, {2}, {3}", FixHeight, width2, width, height);
         
-        List.Add(UseCollider(ADImage.gameObject));
+        List.Add(UseCollider(ADRawImage.gameObject));
 
         ContentsAD.RegisterImageGameObjects(List);
 
@@ -432,7 +433,8 @@ public class AdMob_NativeAdvanced : MonoBehaviour
             isContentsADLoad = false;
         }
 
-        Change_LeftToRight();
+        if (!TestLeftToRight)
+            Change_LeftToRight();
     }
 
     IEnumerator SetDirty_Install()

@@ -53,6 +53,7 @@ public class DB_MailBox
     public void Release()
     {
         this.DBRef_New.ValueChanged -= DBRefChanged;
+        this.DBRef_New.ChildRemoved -= DBRef_New_ChildRemoved;
     }
 
 

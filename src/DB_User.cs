@@ -89,7 +89,6 @@ public class DB_User
                         }
                         else
                         {
-                            mutableUserStatistics.Value = true;
                             DebugLog("Open Success");
                         }
                         mutablePuzzle.Value = true;
@@ -224,7 +223,6 @@ public class DB_User
                         }
                         else
                         {
-                            mutableUserStatistics.Value = true;
                             DebugLog("Open Success");
                         }
                         mutablePuzzle.Value = true;
@@ -263,7 +261,7 @@ public class DB_User
 
         DBRef.Child(DBKEY.User_Info).GetValueAsync().ContinueWith(taskUserAsync =>
         {
-            if (taskUserAsync.IsCompleted)
+            if (taskUserAsync.IsCompletedSuccessfully)
             {
                 //성공한 유저
                 if (taskUserAsync.Result.Exists)
@@ -282,7 +280,7 @@ public class DB_User
 
                     oldRootRef.GetValueAsync().ContinueWith(taskOldUserAsync =>
                     {
-                        if (taskOldUserAsync.IsCompleted)
+                        if (taskOldUserAsync.IsCompletedSuccessfully)
                         {
                             //옛날 돈 정보를 옮겨와야한다.
                             if (taskOldUserAsync.Result.Exists)
@@ -321,13 +319,13 @@ public class DB_User
                                     Game_Statistics.DBRef.SetRawJsonValueAsync(gameStatisticsCopy).ContinueWith(
                                         taskGameAsync =>
                                         {
-                                            if (taskGameAsync.IsCompleted)
+                                            if (taskGameAsync.IsCompletedSuccessfully)
                                             {
                                                 DebugLog("Game정보 복사 성공");
 
                                                 User_Statistics.DBRef.SetRawJsonValueAsync(JsonUtility.ToJson(User_Statistics)).ContinueWith(taskDataAsync=>
                                                 {
-                                                    if (taskDataAsync.IsCompleted)
+                                                    if (taskDataAsync.IsCompletedSuccessfully)
                                                     {
                                                         DebugLog("User Stat 정보 복사 성공");
                                                         var oldUserStaticSnap = snapOldUser.Child(DBKEY.Old_User_Info);
@@ -373,12 +371,12 @@ public class DB_User
                                     User_Statistics.DBRef.SetValueAsync(User_Statistics.ToDictionary()).ContinueWith(
                                         taskDataAsync =>
                                         {
-                                            if (taskDataAsync.IsCompleted)
+                                            if (taskDataAsync.IsCompletedSuccessfully)
                                             {
                                                 User_Info.DBRef.SetRawJsonValueAsync(snapOldUser.Child(DBKEY.Old_User_Info).GetRawJsonValue()).ContinueWith(
                                                     taskUserInfoAsync =>
                                                     {
-                                                        if (taskUserInfoAsync.IsCompleted)
+                                                        if (taskUserInfoAsync.IsCompletedSuccessfully)
                                                         {
                                                             oldRootRef.SetValueAsync(null); //old_user삭제
                                                             Login(loginInfo);
@@ -444,7 +442,7 @@ public class DB_User
 
         DBRef.SetValueAsync(dicData).ContinueWith(taskNewUser =>
         {
-            if (taskNewUser.IsCompleted)
+            if (taskNewUser.IsCompletedSuccessfully)
             {
                 Set_DatabaseReference();
                 if (LoginType == Type_Login.Anomymous)
@@ -476,7 +474,7 @@ public class DB_User
     {
         Dictionary<string, object> dicUpdate = new Dictionary<string, object>();
 
-        JsonUtility.FromJsonOverwrite(userSnapShot.Child(DBKEY.User_Info).GetRawJsonValue(), User_Info);
+        JsonUtility.FromJsonOverwrite(userSnapShot.GetRawJsonValue(), User_Info);
 
         if (LoginType == Type_Login.Facebook_Link_First || LoginType == Type_Login.Facebook_Link_Already)
         {
@@ -509,7 +507,7 @@ public class DB_User
 
         User_Info.DBRef.UpdateChildrenAsync(dicUpdate).ContinueWith(taskUpdateUserInfo =>
         {
-            if (taskUpdateUserInfo.IsCompleted)
+            if (taskUpdateUserInfo.IsCompletedSuccessfully)
             {
                 DebugLog("Login_AnomyLinkFacebook taskUpdate complete");
                 Manager.Write_User_Statistics_GuestLinkUser_Facebook();
@@ -841,11 +839,12 @@ public class DB_New_User_Statistics
 
         foreach (var f in fields)
         {
-            if (f.FieldType == typeof(int) || f.FieldType == typeof(string))
+            if (f.FieldType == typeof(int) || f.FieldType == typeof(string) || f.FieldType == typeof(long) || f.FieldType == typeof(bool))
             {
                 dicData.Add(f.Name, f.GetValue(this));
             }
         }
+        dicData.Add("LN", LN);
 
         return dicData;
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Firebase.Database;
+using Firebase.Extensions;
 
 // The user's puzzles (GS): a category per server count (PL: index 0..99, 0 = none), plus 99 for photo puzzles (990000 + n, n < CP).
 [Serializable]
@@ -52,8 +53,13 @@ public class DB_User_Game_Statistics
         GetCategory(99);
 
         // What the user has: best times per slice, and the photo puzzles still kept (990000 + n, n < CP).
-        DBRef.Child(DBKEY.Category).GetValueAsync().ContinueWith(task =>
+        DBRef.Child(DBKEY.Category).GetValueAsync().ContinueWithOnMainThread(task =>
         {
+            if (!task.IsCompletedSuccessfully)
+            {
+                Parents.Manager.DebugLog("Game statistics fail : " + task.Exception);
+                return;
+            }
             foreach (DataSnapshot snapCategory in task.Result.Children)
             {
                 foreach (DataSnapshot snapPuzzle in snapCategory.Children)

@@ -74,7 +74,7 @@ public class Manager_Analytics : MonoBehaviour
         DateTime ContinueLoginDay = DBUtil.Get_DateTime(Manager_GameDB.Instance.User.User_Statistics.CT);
         DateTime Now = DB_ServerInfo.Instance.Access_ClientTime;
 
-        TimeSpan timeDiff = ContinueLoginDay - Now;
+        TimeSpan timeDiff = Now - ContinueLoginDay;
         double day = timeDiff.TotalDays;
 
         string strUserPropertyValue = string.Empty;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Firebase.Database;
+using Firebase.Extensions;
 
 // The game server: server info, notice, the user, and every coin, unlock and statistic.
 public class Manager_GameDB : MonoBehaviour
@@ -40,7 +41,7 @@ public class Manager_GameDB : MonoBehaviour
     {
         yield return new WaitUntil(() => Document.Instance.IsInit);
 
-        RootRef.Child(DBKEY.Server_Info).GetValueAsync().ContinueWith(task =>
+        RootRef.Child(DBKEY.Server_Info).GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted || !task.Result.Exists)
             {

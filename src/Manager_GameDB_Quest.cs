@@ -36,6 +36,7 @@ public class Manager_GameDB_Quest : MonoBehaviour {
         {
             Debug.LogError("Error Load Quest");
         }
+        www.Dispose();
 		
         Load_QuestData();
     }

@@ -92,6 +92,12 @@ public class Manager_GameLogin : MonoBehaviour
 
             FB.API("/me?fields=id,name,email,picture", HttpMethod.GET, graph =>
             {
+                if (!string.IsNullOrEmpty(graph.Error))
+                {
+                    if (fail != null)
+                        fail();
+                    return;
+                }
                 FacebookUserInfo = JsonUtility.FromJson<Facebook_UserInfo>(graph.RawResult);
                 Login_Firebase_Facebook(FacebookAuthProvider.GetCredential(AccessToken.CurrentAccessToken.TokenString), fail);
                 if (success != null)

@@ -25,7 +25,7 @@ public class DataTable<T> where T : struct
     /// <returns> Whether data rows exist.</returns>
     public static implicit operator bool(DataTable<T> table)
     {
-        return table.Rows == null ? false : true;
+        return table == null || table.Rows == null ? false : true;
     }
 
     /// Convert to T-array types

@@ -213,6 +213,18 @@ public class Tests_Server
             Assert.Equal(1500000000000, (long)user["UI"]["CT"]);
             Assert.True((bool)user["GS"]["CA"]["00"]["000004"]["I"]["O"]);
             Assert.Equal(30.5, (double)user["GS"]["CA"]["00"]["000004"]["SL"]["04"]["R"]);
+
+            // Without game statistics: the statistics are written whole, then the old user goes.
+            File.WriteAllText(Path.Combine(game.Data, "auth.json"), "{ \"Current\": \"old2\", \"Anonymous\": \"old2\" }");
+            db = game.Db();
+            db["real"]["Users"]["old2"] = JObject.Parse(@"{ ""User_Info"": { ""Email"": """", ""ID"": ""old2"", ""Name"": ""Guest"", ""Provider"": ""Anomy"", ""UnRegist"": false },
+                ""User_Statistics"": { ""Have_Coin"": 50, ""GetLinkReward"": true, ""Create_DateTime_TimeStamp"": 1500000000000 } }");
+            Save(game, db);
+            game.Play("wait 5");
+            db = game.Db();
+            Assert.True((bool)db["U"]["old2"]["US"]["GLR"]);
+            Assert.Equal(1500000000000, (long)db["U"]["old2"]["US"]["CT"]);
+            Assert.Null(db["real"]["Users"]["old2"]);
         }
     }
 
@@ -224,8 +236,8 @@ public class Tests_Server
         {
             game.Play("wait 5");
             DateTime lastYear = new DateTime(DateTime.Today.Year - 1, 1, 1, 12, 0, 0).AddDays(DateTime.Today.DayOfYear - 1);
-            Set_Statistics(game, new { LT = Ms(lastYear), MT = Ms(lastYear), CL = 3, DC = 5 });
-            game.Play("wait 5");
+            Set_Statistics(game, new { LT = Ms(lastYear), MT = Ms(lastYear), CL = 3, DC = 5, CT = Ms(lastYear) });
+            Assert.Contains("analytics set_user_property StartDays=S360", game.Play("wait 5"));
             JObject us = (JObject)Game_Play.User(game.Db())["US"];
             Assert.Equal(6, (int)us["DC"]);
             Assert.Equal(1, (int)us["CL"]);
