@@ -68,7 +68,7 @@ public class Control_Puzzle_Category : MonoBehaviour
         {
             int rand = UnityEngine.Random.Range(0, List_Puzzles.Count);
 
-            while (List_Puzzles[rand].IsHaveThumb == false)
+            while (List_Puzzles[rand].IsHaveThumb == false && List_Puzzles.Exists(o => o.IsHaveThumb))
             {
                 rand = UnityEngine.Random.Range(0, List_Puzzles.Count);
             }

@@ -20,7 +20,10 @@ public class Control_Setting_Stage_Album : Control_Setting_Stage {
 					
 					Data = null;
 					
-					StartCoroutine( Process_LoadPhotoTexture(texture) );
+					if( texture != null )
+						StartCoroutine( Process_LoadPhotoTexture(texture) );
+					else
+						Image_Mark_Plus.gameObject.SetActive(true);
 				}
 				else			
 					Image_Mark_Plus.gameObject.SetActive(true);
@@ -85,6 +88,7 @@ public class Control_Setting_Stage_Album : Control_Setting_Stage {
 			yield return new WaitForSeconds(0.1f);
 			cropTexture.Apply();
 			Texture_MyPhoto = Util.ResizeTexture(cropTexture, Global.MaxTextureSize, Global.MaxTextureSize);
+			GameObject.DestroyImmediate(cropTexture);
 		}
 		else if( tex.width < tex.height ) {
 			int		nStartX = (tex.height- tex.width)/2;
@@ -94,10 +98,12 @@ public class Control_Setting_Stage_Album : Control_Setting_Stage {
 			yield return new WaitForSeconds(0.1f);	
 			cropTexture.Apply();
 			Texture_MyPhoto = Util.ResizeTexture(cropTexture, Global.MaxTextureSize, Global.MaxTextureSize);
+			GameObject.DestroyImmediate(cropTexture);
 		}
 		else {
 			Texture_MyPhoto = Util.ResizeTexture(tex, Global.MaxTextureSize, Global.MaxTextureSize);
 		}
+		GameObject.DestroyImmediate(tex);
 
 		Manager_GameDB.Instance.Create_Photo_Puzzle();
 
@@ -148,6 +154,8 @@ public class Control_Setting_Stage_Album : Control_Setting_Stage {
 			// fail to ad show
 			Manager_Analytics.Event_String("Video_NotReady");
 			Manager_Popup.Create_PopMessage("Sorry, Not Yet Ready to Video", 1);
+			Manager_GameDB.Instance.User.User_Statistics.ValueChanged -= OnValueChange_HaveCoin_Once;
+			Reset();
 		}
 	}
 	void OnValueChange_HaveCoin_Once( object sender, DB_Valuechange_EventArgs e ) {

@@ -179,7 +179,7 @@ public class Manager_Downloader : MonoBehaviour
     /// <returns></returns>
     public IEnumerator Load_Texture_Thumb(object refObj, DB_User_Puzzle_Info_Statistics data)
     {
-        if (data.Texture_Thumb != null)
+        if (data.Texture_Thumb != null && Dic_Load_Thumb.ContainsKey(data.Index) == false)
             yield break;
 
         // 이미지 로딩 중이라면
@@ -291,10 +291,10 @@ public class Manager_Downloader : MonoBehaviour
                 Manager_File.Write_AllBytes(fileName, www.bytes);
                 // 완료 리스트 추가
                 List_Have_Image.Add(nIndex);
-                // 다운로드 리스트 삭제
-                List_Downloading_Image.Remove(nIndex);
                 data.CanUse = true;
             }
+            // 다운로드 리스트 삭제
+            List_Downloading_Image.Remove(nIndex);
 
             www.Dispose();
         }

@@ -307,6 +307,7 @@ public class Manager_MainMenu : MonoBehaviour
             Texture_UserFace.texture = www.texture;
             Texture_UserFace.color = Color.white;
         }
+        www.Dispose();
     }
 
     IEnumerator Facebook_Link_Process()

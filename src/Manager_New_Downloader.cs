@@ -84,7 +84,7 @@ public class Manager_New_Downloader : MonoBehaviour
                 Fix_Puzzle_Category_8();
             }
 
-            if (Document.Instance.UserInfo.BugFix == 0 && Manager_File.Exist(string.Format("256_{0:000000}.jpg", 100005)))
+            if (Document.Instance.UserInfo.BugFix <= 0 && Manager_File.Exist(string.Format("256_{0:000000}.jpg", 100005)))
             {
                 Fix_Puzzle_Category_10();
             }
@@ -178,6 +178,8 @@ public class Manager_New_Downloader : MonoBehaviour
         {
             State = State_Network.Disable;
         }
+
+        www.Dispose();
     }
 
     IEnumerator Process_DownloadPath(string path)
@@ -200,6 +202,7 @@ public class Manager_New_Downloader : MonoBehaviour
             yield return 0;
         }
 
+        yield return new WaitUntil(() => usingQueue == 0);
         IsComplete = true;
     }
 

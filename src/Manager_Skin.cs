@@ -93,7 +93,7 @@ public class Manager_Skin : MonoBehaviour {
         }
         else
         {
-            Image[] imgs = GameObject.FindObjectsOfType<Image>();
+            Image[] imgs = Resources.FindObjectsOfTypeAll<Image>();
 
             for (int i = 0; i < imgs.Length; i++)
             {

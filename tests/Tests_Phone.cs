@@ -117,7 +117,8 @@ public class Tests_Phone
             Assert.Contains("Text Text_SliceSize: 4 x 4 조각", screens[1]);
             Assert.Contains("Image Image_Star_0 swapped to icon_star", screens[1]);
 
-            output = game.Play("wait 5", "show", "tap 640 360", "wait 3", "tap Button_Option_Main", "wait 1", "show");
+            output = game.Play("wait 5", "show", "tap 640 360", "wait 3", "tap Button_Option_Main", "wait 1", "show", "tap Button_Skin_0",
+                "tap Button_Close_Setting", "wait 1", "tap Button_Notice", "wait 1", "show");
             screens = Game_Play.Screens(output);
             Assert.Contains("Text Text_Login_Continue: 계속하려면 탭하세요", screens[0]);
             Assert.Contains("Dropdown DropDown_Language = 1 한국어", screens[1]);
@@ -126,6 +127,7 @@ public class Tests_Phone
             Assert.Contains("Toggle Toggle_FloatingEffect = off", screens[1]);
             Assert.Contains("Image Image_Skin_Selected swapped to icon_check", screens[1]);
             Assert.Contains("Sound BGM_0 volume 0.4", screens[1]);
+            Assert.DoesNotContain("swapped to", screens[2]);     // back to the default skin: also the popup background, hidden then
         }
     }
 

@@ -105,6 +105,30 @@ public class Tests_Play
         }
     }
 
+    // In-process: an image download that failed (the server lacked it) is asked again, and then written.
+    [Fact]
+    public void J9_A_Failed_Image_Download_Can_Be_Asked_Again()
+    {
+        string data = Game_Engine.Reset();
+        string content = Path.Combine(data, "content");
+        System.Environment.SetEnvironmentVariable("JIGSAW_CONTENT", content);
+        Game_Engine.Make<Document>("Document");
+        Manager_Downloader downloader = Game_Engine.Make<Manager_Downloader>("Manager_Downloader");
+        DB_User_Puzzle_Info_Statistics puzzle = new DB_User_Puzzle_Info_Statistics();
+        puzzle.Index = 4;
+        Engine.Run(() => downloader.Download_Image(puzzle));
+        Game_Engine.Frames(2);
+        Assert.False(puzzle.IsHaveImage);
+
+        string file = Path.Combine(content, "images.example", "new_131", "1024", "1024_000004.jpg");
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.Copy(Path.Combine(Game_Play.Root, "stubs", "content", "images.example", "new_131", "1024", "1024_000004.jpg"), file);
+        Engine.Run(() => downloader.Download_Image(puzzle));
+        Game_Engine.Frames(2);
+        System.Environment.SetEnvironmentVariable("JIGSAW_CONTENT", null);
+        Assert.True(puzzle.IsHaveImage);
+    }
+
     [Fact]
     public void J10_Pieces_Are_Cut_Then_Dragged_Joined_And_Placed_With_Their_Group()
     {
