@@ -71,6 +71,7 @@ public class Manager_Effect : MonoBehaviour
 
         List_PlayEffectObjets.Remove(unit.gameObject);
 
+        Destroy(ren.material);
         Destroy(effect.gameObject);
     }
 

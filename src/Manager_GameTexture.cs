@@ -228,6 +228,8 @@ public class Manager_GameTexture : MonoBehaviour
     Manager_Game.Instance.CheckMemory("Apply");
     Manager_Game.Instance.CheckMemory("Apply Check");
 
+    Document.Instance.Current_PlayGame = new Data_Play_Game();   // the previous game's pack and rects are overwritten: none to continue until SaveNewStage
+    Document.Instance.SaveHeader();
     Manager_File.Write_TexturePng("pack.png", Manager_Stage.Instance.Texture_Pack);
     Manager_Game.Instance.CheckMemory("WriteTexturePng");
     Manager_Stage.Instance.Texture_Pack.name = "TexturePack2";
@@ -287,7 +289,7 @@ public class Manager_GameTexture : MonoBehaviour
 
           if (maskColor[nMask].a == 0)
           {
-            packColors[nPack - Global.MaxTextureSize * 2].a = 1.0f;
+            packColors[nPack].a = 1.0f;
             bCheckPosition[nTX, param.tY] = true;
             break;
           }
@@ -335,7 +337,7 @@ public class Manager_GameTexture : MonoBehaviour
         
         for (int x = param.maskX - 1; x >= 0; x--)     // 왼쪽 라인 확인 (안쪽 내부)
         {
-          if (nPack >= packColors.Length || nTX >= Sliced_Double)
+          if (nPack >= packColors.Length || nTX < 0)
             break;
 
           if (bCheckPosition[nTX, param.tY] == true)
@@ -343,7 +345,7 @@ public class Manager_GameTexture : MonoBehaviour
 
           if (maskColor[nMask].a == 0)
           {
-            packColors[nPack - Global.MaxTextureSize * 2].a = 1.0f;
+            packColors[nPack].a = 1.0f;
             bCheckPosition[nTX, param.tY] = true;
             break;
           }
@@ -388,6 +390,7 @@ public class Manager_GameTexture : MonoBehaviour
     }
     catch (System.Exception)
     {
+      listParam.Clear();      // nothing of a failed tile is left for the next
     }
   }
 

@@ -80,7 +80,7 @@ public class Manager_Sound : MonoBehaviour {
 
     void Invoke_ResumeBGM()
     {
-        if (CurrentBG != null)
+        if (CurrentBG != null && !IsPauseBGM)
         {
             if (Volume_BGM > 0f)
                 CurrentBG.UnPause();
@@ -139,9 +139,11 @@ public class Manager_Sound : MonoBehaviour {
         {
             this.PrevBG = CurrentBG;
             this.FadeTime = this.FadeLeft = fadeTime;
+            if (fadeTime <= 0 && PrevBG != null)
+                PrevBG.Stop();
 
             this.CurrentBG = BGMs[nIndex];
-            CurrentBG.volume = 0;
+            CurrentBG.volume = fadeTime > 0 ? 0 : Volume_BGM;
             
             CurrentBG.Play();
             CurrentBGMIndex = (SOUND_BGM)nIndex;
@@ -166,15 +168,15 @@ public class Manager_Sound : MonoBehaviour {
 
     public void Play_Effect(int effectIndex, float fDelay)
     {
-        if (Volume_Effect > 0f)
-            Effects[effectIndex].mute = false;
-        else
-            Effects[effectIndex].mute = true;
-
         if (effectIndex != -1)
         {
+            if (Volume_Effect > 0f)
+                Effects[effectIndex].mute = false;
+            else
+                Effects[effectIndex].mute = true;
+
             this.Effects[effectIndex].volume = Volume_Effect;
-            this.Effects[effectIndex].Play((ulong)(fDelay * Effects[effectIndex].clip.samples));
+            this.Effects[effectIndex].Play((ulong)(fDelay * Effects[effectIndex].clip.frequency));
         }
     }
 
@@ -221,6 +223,7 @@ public class Manager_Sound : MonoBehaviour {
 				if (PrevBG != null)
 					PrevBG.Stop();
 				PrevBG = null;
+				FadeLeft = 0;
 			}
 		
 			float ratio = FadeLeft / FadeTime;

@@ -732,16 +732,16 @@ public class Manager_Stage : MonoBehaviour
 				{
 					x = (nIndex - nOverID) / (nPositionSlice - 1);
 					y = (nIndex - nOverID) % (nPositionSlice - 1);
-					Set_TileOrder_Last(List_UnitTiles[i], true);
+					Set_TileOrder_Last(list_MoveTiles[i], true);
 					movePos = new Vector3(-xStart + 5 - (x * fGap) - fGap * 0.5f
 						, yStart - fGap * 0.5f - y * fGap
-						, List_UnitTiles[i].PositionZ);
+						, list_MoveTiles[i].PositionZ);
 				}
 				else
 				{
 					movePos = new Vector3(-xStart + 5 - (x * fGap)
 						, yStart - y * fGap
-						, List_UnitTiles[i].PositionZ);
+						, list_MoveTiles[i].PositionZ);
 				}
 				list_MoveTiles[i].MoveToSidePosition(movePos);
 			}
@@ -752,15 +752,15 @@ public class Manager_Stage : MonoBehaviour
 				int y = nIndex % nPositionSlice;
 				movePos = new Vector3(xStart + x * fGap
 					, yStart - y * fGap
-					, List_UnitTiles[i].PositionZ);
+					, list_MoveTiles[i].PositionZ);
 				if (nOverX > 1.0f && nIndex >= nOverID)
 				{
 					x = (nIndex - nOverID) / (nPositionSlice - 1);
 					y = (nIndex - nOverID) % (nPositionSlice - 1);
-					Set_TileOrder_Last(List_UnitTiles[i], true);
+					Set_TileOrder_Last(list_MoveTiles[i], true);
 					movePos = new Vector3(xStart + x * fGap + fGap * 0.5f
 						, yStart - fGap * 0.5f - y * fGap
-						, List_UnitTiles[i].PositionZ);
+						, list_MoveTiles[i].PositionZ);
 				}
 				list_MoveTiles[i].MoveToSidePosition(movePos);
 			}
@@ -969,6 +969,8 @@ public class Manager_Stage : MonoBehaviour
 
 		List_LinkedTiles.Clear();
 
+        for (int i = 0; i < List_Sprites.Count; ++i)
+            Destroy(List_Sprites[i]);
         List_Sprites.Clear();
 
         DestroyImmediate(Texture_Pack);
@@ -1323,6 +1325,7 @@ public class Manager_Stage : MonoBehaviour
         Manager_Sound.Instance.Play_Effect(7);
 
         share.shareImageWithText("Jigsaw Puzzle Master", strShare, tex);
+        Destroy(tex);
         tex = null;
     }
 

@@ -6,9 +6,9 @@ public class Util_Platform
     public static bool IsMusicPlaying()
     {
         using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaObject audioManager = activity.Call<AndroidJavaObject>("getSystemService", "audio"))
         {
-            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaObject audioManager = activity.Call<AndroidJavaObject>("getSystemService", "audio");
             return audioManager.Call<bool>("isMusicActive");
         }
     }

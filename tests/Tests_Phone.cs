@@ -164,9 +164,23 @@ public class Tests_Phone
             Assert.DoesNotContain("Sound Effect_", screens[3]);
             Assert.Contains("Sound BGM_0 volume 0.4", screens[3]);
             Assert.Matches(@"Sound BGM_0 volume 0\.\d+\nSound BGM_([2-9]|10) volume 0\.\d+", screens[4]);
-            Assert.Matches(@"Sound BGM_([2-9]|10) volume 0.4\d?\n", screens[5]);     // the fade ends a frame past: 0.41
+            Assert.Matches(@"Sound BGM_([2-9]|10) volume 0.4\d?\n", screens[5]);
             Assert.DoesNotContain("Sound BGM_0", screens[5]);
         }
+
+        // on the engine stand-in: a switch without a fade, an effect of none with a delay
+        Game_Engine.Reset();
+        Game_Engine.Make<Document>("Document");
+        Manager_Sound sound = Game_Engine.Make<Manager_Sound>("Manager_Sound");
+        sound.BGMs.Add(Game_Engine.Make<UnityEngine.AudioSource>("BGM_0"));
+        sound.BGMs.Add(Game_Engine.Make<UnityEngine.AudioSource>("BGM_1"));
+        sound.Play_BGM(0, 0f);
+        sound.Play_BGM(1, 0f);
+        Game_Engine.Frames(1);
+        Assert.False(sound.BGMs[0].isPlaying);
+        Assert.True(sound.BGMs[1].isPlaying);
+        Assert.Equal(1f, sound.BGMs[1].volume);
+        sound.Play_Effect(SOUND_EFFECT.None, 0.5f);
     }
 
     [Fact]

@@ -172,6 +172,32 @@ public class Tests_Play
                     Assert.Equal(0, pack.GetPixel(x * 512 + 100, y * 512 + 100).a);
                 }
         }
+
+        // on the engine stand-in, a mask with no cut: each piece is filled out to its cell's edges
+        Game_Engine.Reset();
+        Game_Engine.Make<Manager_Game>("Manager_Game").enabled = false;
+        Game_Engine.Make<Document>("Document");
+        Manager_Stage stage = null;
+        Engine.Run(() =>
+        {
+            GameObject obj = new GameObject("Manager_Stage");
+            obj.SetActive(false);
+            stage = obj.AddComponent<Manager_Stage>();
+            stage.Obj_Panel_Clear = new GameObject("Panel_Clear", typeof(RectTransform));
+            stage.Button_AutoClear = new GameObject("Button_AutoClear").AddComponent<UnityEngine.UI.Button>();
+            obj.SetActive(true);
+        });
+        stage.Progress_Loading = Game_Engine.Make<MyProgressText>("Progress_Loading");
+        stage.StageInfo = new Data_StageInfo();
+        stage.Texture_Source = new Texture2D(1024, 1024);
+        Data_Mask_TextureInfo mask = new Data_Mask_TextureInfo { SliceCount = 4, MaskTexture = new Texture2D(1024, 256) };
+        mask.MaskTexture.SetPixels(Enumerable.Repeat(Color.grey, 1024 * 256).ToArray());
+        stage.List_DataMaskTextures.Add(mask);
+        Manager_GameTexture texture = Game_Engine.Make<Manager_GameTexture>("Manager_GameTexture");
+        texture.Init();
+        Game_Engine.Frames(5);
+        Assert.True(texture.IsInit);
+        Assert.Equal(1, stage.Texture_Pack.GetPixel(512 + 10, 300).a);
     }
 
     [Fact]
@@ -301,6 +327,11 @@ public class Tests_Play
             Assert.True(restarted[T(2, 1)].Placed);
             Near(left[T(1, 0)].At, restarted[T(1, 0)].At);
             Near(vFree + new Vector2(Slice(start), 0), Pieces(screens[1])[T(1, 0)].At);
+
+            // another game quit while it is cut: the previous game's pieces are gone with its pack, it is not offered
+            game.Play("wait 5", "tap 640 360", "wait 3", "tap Control_Category(Clone)#0", "wait 1", "tap Puzzle_ImageList_000000", "wait 2",
+                "slide Slider_Slice_Size 4", "tap Button_Start", "wait 2");
+            Assert.Contains("Text Text_Title: Recommended Puzzle", game.Play("wait 5", "tap 640 360", "wait 3", "show"));
         }
     }
 
