@@ -20,6 +20,22 @@ public static class Game_Engine
         return component;
     }
 
+    // A Manager_Stage with the parts its Awake needs.
+    public static Manager_Stage Make_Stage()
+    {
+        Manager_Stage stage = null;
+        Engine.Run(() =>
+        {
+            GameObject obj = new GameObject("Manager_Stage");
+            obj.SetActive(false);
+            stage = obj.AddComponent<Manager_Stage>();
+            stage.Obj_Panel_Clear = new GameObject("Panel_Clear", typeof(RectTransform));
+            stage.Button_AutoClear = new GameObject("Button_AutoClear").AddComponent<UnityEngine.UI.Button>();
+            obj.SetActive(true);
+        });
+        return stage;
+    }
+
     public static void Frames(int nCount)
     {
         for (int i = 0; i < nCount; i++)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // The game's local data: what one Document saves, a fresh one reads back.
@@ -22,15 +21,9 @@ public class Tests_Document
     // A board of 2 x 2 pieces, as Manager_Stage holds them in a game of puzzle 30002.
     static Manager_Stage Stage_With_Pieces()
     {
-        Manager_Stage stage = null;
+        Manager_Stage stage = Game_Engine.Make_Stage();
         Engine.Run(() =>
         {
-            GameObject obj = new GameObject("Manager_Stage");
-            obj.SetActive(false);
-            stage = obj.AddComponent<Manager_Stage>();
-            stage.Obj_Panel_Clear = new GameObject("Panel_Clear", typeof(RectTransform));
-            stage.Button_AutoClear = new GameObject("Button_AutoClear").AddComponent<Button>();
-            obj.SetActive(true);
             stage.StageInfo = new Data_StageInfo();
             stage.StageInfo.SliceCount = 2;
             stage.StageInfo.Data_Puzzle = new DB_User_Puzzle_Info_Statistics();

@@ -177,16 +177,7 @@ public class Tests_Play
         Game_Engine.Reset();
         Game_Engine.Make<Manager_Game>("Manager_Game").enabled = false;
         Game_Engine.Make<Document>("Document");
-        Manager_Stage stage = null;
-        Engine.Run(() =>
-        {
-            GameObject obj = new GameObject("Manager_Stage");
-            obj.SetActive(false);
-            stage = obj.AddComponent<Manager_Stage>();
-            stage.Obj_Panel_Clear = new GameObject("Panel_Clear", typeof(RectTransform));
-            stage.Button_AutoClear = new GameObject("Button_AutoClear").AddComponent<UnityEngine.UI.Button>();
-            obj.SetActive(true);
-        });
+        Manager_Stage stage = Game_Engine.Make_Stage();
         stage.Progress_Loading = Game_Engine.Make<MyProgressText>("Progress_Loading");
         stage.StageInfo = new Data_StageInfo();
         stage.Texture_Source = new Texture2D(1024, 1024);
