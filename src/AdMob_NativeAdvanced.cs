@@ -298,9 +298,9 @@ public class AdMob_NativeAdvanced : MonoBehaviour
         
         ADRawImage.texture = tex2D;
         Debug.LogFormat("ADTex Size : {0}, {1}", tex2D.width, tex2D.height);
-        float width = 0;
+        float ratio = 0;
         float height = 0;
-        float width2 = 0;
+        float width = 0;
 
         Debug.Log("7");
         LayoutElement le = ADRawImage.GetComponent<LayoutElement>();
@@ -314,28 +314,28 @@ public class AdMob_NativeAdvanced : MonoBehaviour
         {
             Debug.Log("InstallApp : " + name + " : na 8");
             height = ADRawImage.rectTransform.rect.height;
-            width = (float)tex2D.width / tex2D.height;
-            width2 = height * width;
+            ratio = (float)tex2D.width / tex2D.height;
+            width = height * ratio;
             if (le != null)
             {
-                le.minWidth = width2;
+                le.minWidth = width;
             }
-            ADRawImage.rectTransform.sizeDelta = new Vector2(width2, height);
+            ADRawImage.rectTransform.sizeDelta = new Vector2(width, height);
         }
         else
         {
             Debug.Log("na 9");
-            width2 = ADRawImage.rectTransform.rect.width;
-            width = (float)tex2D.height / tex2D.width;
-            height = width2 * width;
+            width = ADRawImage.rectTransform.rect.width;
+            ratio = (float)tex2D.height / tex2D.width;
+            height = width * ratio;
             if (le != null)
             {
                 le.minHeight = height;
             }
-            ADRawImage.rectTransform.sizeDelta = new Vector2(width2, height);
+            ADRawImage.rectTransform.sizeDelta = new Vector2(width, height);
         }
 
-        Debug.LogFormat("{0} ADImage Size : {1}, {2}, {3}", FixHeight, width2, width, height);
+        Debug.LogFormat("{0} ADImage Size : {1}, {2}, {3}", FixHeight, width, ratio, height);
         Debug.Log("10");
 
         StartCoroutine(SetDirty_Install());
@@ -372,9 +372,9 @@ public class AdMob_NativeAdvanced : MonoBehaviour
         ADRawImage.texture = tex2D;
 
         Debug.LogFormat("ADTex Size : {0}, {1}", tex2D.width, tex2D.height);
-        float width = 0;
+        float ratio = 0;
         float height = 0;
-        float width2 = 0;
+        float width = 0;
 
         Debug.Log(name + "-na 1");
         LayoutElement le = ADRawImage.GetComponent<LayoutElement>();
@@ -389,28 +389,28 @@ public class AdMob_NativeAdvanced : MonoBehaviour
         {
             Debug.Log("Contents : " + name + "-na 3");
             height = ADRawImage.rectTransform.rect.height;
-            width = (float)tex2D.width / tex2D.height;
-            width2 = height * width;
+            ratio = (float)tex2D.width / tex2D.height;
+            width = height * ratio;
             if (le != null)
             {
-                le.minWidth = width2;
+                le.minWidth = width;
             }
-            ADRawImage.rectTransform.sizeDelta = new Vector2(width2, height);
+            ADRawImage.rectTransform.sizeDelta = new Vector2(width, height);
         }
         else
         {
             Debug.Log(name + "-na 4");
-            width2 = ADRawImage.rectTransform.rect.width;
-            width = (float)tex2D.height / tex2D.width;
-            height = width2 * width;
+            width = ADRawImage.rectTransform.rect.width;
+            ratio = (float)tex2D.height / tex2D.width;
+            height = width * ratio;
             if (le != null)
             {
                 le.minHeight = height;
             }
-            ADRawImage.rectTransform.sizeDelta = new Vector2(width2, height);
+            ADRawImage.rectTransform.sizeDelta = new Vector2(width, height);
         }
 
-        Debug.LogFormat("{0} ADImage Size : {1}, {2}, {3}", FixHeight, width2, width, height);
+        Debug.LogFormat("{0} ADImage Size : {1}, {2}, {3}", FixHeight, width, ratio, height);
         
         List.Add(UseCollider(ADRawImage.gameObject));
 

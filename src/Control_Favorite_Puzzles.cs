@@ -9,12 +9,12 @@ public class Control_Favorite_Puzzles : MonoBehaviour {
 	public void Init() {
 		int nTotalCount = @Manager_GameDB.Instance.List_PopularPuzzles.Count;
 
-		int nRandomIndex = 0;
+		int nPuzzleIndex = 0;
 		for( int i = nTotalCount ; i < 4 ; i++) {	
-			while( Manager_GameDB.Instance.List_PopularPuzzles.IndexOf(nRandomIndex) != -1) {
-				nRandomIndex++;
+			while( Manager_GameDB.Instance.List_PopularPuzzles.IndexOf(nPuzzleIndex) != -1) {
+				nPuzzleIndex++;
 			}
-			Manager_GameDB.Instance.List_PopularPuzzles.Add(nRandomIndex);
+			Manager_GameDB.Instance.List_PopularPuzzles.Add(nPuzzleIndex);
 		}
 		
 		for( int i = 0 ; i < List_Puzzle_Images.Count ; i++ ) {

@@ -91,9 +91,9 @@ public class Control_Setting_Stage_Album : Control_Setting_Stage {
 			GameObject.DestroyImmediate(cropTexture);
 		}
 		else if( tex.width < tex.height ) {
-			int		nStartX = (tex.height- tex.width)/2;
+			int		nStartY = (tex.height- tex.width)/2;
 			Texture2D		cropTexture = new Texture2D(tex.width, tex.width, TextureFormat.RGB24, false);
-			cropTexture.SetPixels(tex.GetPixels(0,nStartX,tex.width,tex.width) );
+			cropTexture.SetPixels(tex.GetPixels(0,nStartY,tex.width,tex.width) );
 
 			yield return new WaitForSeconds(0.1f);	
 			cropTexture.Apply();

@@ -137,7 +137,7 @@ public class DB_User_Puzzle_Info_Statistics
    
     void DBRefChanged(object sender, ValueChangedEventArgs e)
     {
-        bool bo = O;
+        bool wasOpen = O;
 
         JsonUtility.FromJsonOverwrite(e.Snapshot.GetRawJsonValue(), this);
 
@@ -145,7 +145,7 @@ public class DB_User_Puzzle_Info_Statistics
 			DBRef.Child(DBKEY.BestMaxSliceTime).SetValueAsync(null);
 
 
-        if (bo != this.O)
+        if (wasOpen != this.O)
         {
             OnValueChange_Open(null);
         }

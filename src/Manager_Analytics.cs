@@ -71,14 +71,14 @@ public class Manager_Analytics : MonoBehaviour
 
     public static void UserProperty_SetDay()
     {
-        DateTime ContinueLoginDay = DBUtil.Get_DateTime(Manager_GameDB.Instance.User.User_Statistics.CT);
+        DateTime CreateDay = DBUtil.Get_DateTime(Manager_GameDB.Instance.User.User_Statistics.CT);
         DateTime Now = DB_ServerInfo.Instance.Access_ClientTime;
 
-        TimeSpan timeDiff = Now - ContinueLoginDay;
+        TimeSpan timeDiff = Now - CreateDay;
         double day = timeDiff.TotalDays;
 
         string strUserPropertyValue = string.Empty;
-        string strUserPropertyValueUnderTutorial = string.Empty;
+        string strUserPropertyValueDailyLogin = string.Empty;
 
         if (day < 3)
         {
@@ -119,44 +119,44 @@ public class Manager_Analytics : MonoBehaviour
         
         if (Manager_GameDB.Instance.User.User_Statistics.DC < 3)
         {
-            strUserPropertyValueUnderTutorial = "P1";
+            strUserPropertyValueDailyLogin = "P1";
         }
         else if (Manager_GameDB.Instance.User.User_Statistics.DC < 7)
         {
-            strUserPropertyValueUnderTutorial = "P3";
+            strUserPropertyValueDailyLogin = "P3";
         }
         else if (Manager_GameDB.Instance.User.User_Statistics.DC < 15)
         {
-            strUserPropertyValueUnderTutorial = "P7";
+            strUserPropertyValueDailyLogin = "P7";
         }
         else if (Manager_GameDB.Instance.User.User_Statistics.DC < 30)
         {
-            strUserPropertyValueUnderTutorial = "P15";
+            strUserPropertyValueDailyLogin = "P15";
         }
         else if (Manager_GameDB.Instance.User.User_Statistics.DC < 60)
         {
-            strUserPropertyValueUnderTutorial = "P30";
+            strUserPropertyValueDailyLogin = "P30";
         }
         else if (Manager_GameDB.Instance.User.User_Statistics.DC < 120)
         {
-            strUserPropertyValueUnderTutorial = "P60";
+            strUserPropertyValueDailyLogin = "P60";
         }
         else if (Manager_GameDB.Instance.User.User_Statistics.DC < 180)
         {
-            strUserPropertyValueUnderTutorial = "P120";
+            strUserPropertyValueDailyLogin = "P120";
         }
         else if (Manager_GameDB.Instance.User.User_Statistics.DC < 360)
         {
-            strUserPropertyValueUnderTutorial = "P180";
+            strUserPropertyValueDailyLogin = "P180";
         }
         else if (Manager_GameDB.Instance.User.User_Statistics.DC >= 360)
         {
-            strUserPropertyValueUnderTutorial = "P360";
+            strUserPropertyValueDailyLogin = "P360";
         }
 
         FirebaseAnalytics.SetUserProperty(
          "DailyLogin",
-         strUserPropertyValueUnderTutorial);
+         strUserPropertyValueDailyLogin);
 
         FirebaseAnalytics.SetUserProperty(
                  "ContinuosDays", Manager_GameDB.Instance.User.User_Statistics.CL.ToString());        //연속일수

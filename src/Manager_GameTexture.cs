@@ -22,11 +22,11 @@ public class Manager_GameTexture : MonoBehaviour
   }
 
   //++ 슬라이드(조각) 개수에 따라 마스크 텍스쳐 정보를 찾음
-  private Data_Mask_TextureInfo Find_TextureInfo(int nSliceSize)
+  private Data_Mask_TextureInfo Find_TextureInfo(int nSliceCount)
   {
     for (int i = 0; i < Manager_Stage.Instance.List_DataMaskTextures.Count; i++)
     {
-      if (Manager_Stage.Instance.List_DataMaskTextures[i].SliceCount == nSliceSize)
+      if (Manager_Stage.Instance.List_DataMaskTextures[i].SliceCount == nSliceCount)
       {
         return Manager_Stage.Instance.List_DataMaskTextures[i];
       }
