@@ -43,7 +43,7 @@ public static partial class Host_Scenes
         cameraMenu.orthographicSize = 360;
         cameraMenu.gameObject.tag = "MainCamera";
 
-        Manager_Stage stage = Build_Stage(roots, prefabs.transform);
+        Build_Stage(roots, prefabs.transform);
         Manager_MainMenu menu = Build_Menu(roots, prefabs.transform, cameraMenu);
         Build_Popups(roots, prefabs.transform, menu);
         Build_Setting(roots);

@@ -59,13 +59,11 @@ public class Manager_Game : MonoBehaviour
 
     public void SetResolution ()
     {
-        int originWidth, width;
+        int originWidth;
         if(Platform == Game_Platform.Mobile)
         {
-            OriginScreenWidth = width = Screen.width;
-            originWidth = width;
-            OriginScreenHeight = width = Screen.height;
-            int height = width;
+            OriginScreenWidth = originWidth = Screen.width;
+            int height = OriginScreenHeight = Screen.height;
 
             OriginRatio = OriginScreenHeight * 10000 / OriginScreenWidth;
             int newRatio = (int)(GameRatio * 10000);
@@ -81,19 +79,15 @@ public class Manager_Game : MonoBehaviour
             }
             else
             {
-                OriginScreenWidth = width = Screen.width;
-                CurrentScreenWidth = width;
-                OriginScreenHeight = width = Screen.height;
-                CurrentScreenHeight = width;
+                OriginScreenWidth = CurrentScreenWidth = Screen.width;
+                OriginScreenHeight = CurrentScreenHeight = Screen.height;
                 IsChangedScreenSize = false;
             }  
         }
         else
         {
-            OriginScreenWidth = width = Screen.width;
-            CurrentScreenWidth = width;
-            OriginScreenHeight = width = Screen.height;
-            CurrentScreenHeight = width;
+            OriginScreenWidth = CurrentScreenWidth = Screen.width;
+            OriginScreenHeight = CurrentScreenHeight = Screen.height;
         }
 
         AdMob.Instance.Init();
@@ -106,8 +100,7 @@ public class Manager_Game : MonoBehaviour
 
     public void CheckMemory(string str = "")
     {
-        int tMem = (int)Profiler.GetTotalAllocatedMemory();
-        prevMemory = (uint)tMem;
+        prevMemory = (uint)Profiler.GetTotalAllocatedMemory();
     }
 
     uint prevMemory;

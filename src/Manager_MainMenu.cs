@@ -127,12 +127,11 @@ public class Manager_MainMenu : MonoBehaviour
             }
 
 
-            float nnn = Manager_Game.Instance.SafeArea.y;
-            float nnnnn = nnn / (((float)Screen.height / 720f));
-            Debug.LogWarning("RealHeight : " + nnnnn);
+            float fSafeAreaBottom = Manager_Game.Instance.SafeArea.y / (((float)Screen.height / nOriginalHeight));
+            Debug.LogWarning("RealHeight : " + fSafeAreaBottom);
             for (int i = 0; i < List_SafeAreaRectTransforms.Count; i++)
             {
-                List_SafeAreaRectTransforms[i].offsetMin = new Vector2(List_SafeAreaRectTransforms[i].offsetMin.x, nnnnn);
+                List_SafeAreaRectTransforms[i].offsetMin = new Vector2(List_SafeAreaRectTransforms[i].offsetMin.x, fSafeAreaBottom);
             }
         }
 

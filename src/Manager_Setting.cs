@@ -71,7 +71,6 @@ public class Manager_Setting : MonoBehaviour
 
         foreach (SmartCultureInfo info in List_LangInfos)
         {
-            Dropdown.OptionData option = new Dropdown.OptionData();
             listNativeName.Add(info.nativeName);
                
             if (info.englishName == "English")
@@ -85,8 +84,6 @@ public class Manager_Setting : MonoBehaviour
         listNativeName.Insert(0, "English");
 
         DropDown_Language.AddOptions(listNativeName);
-
-        SmartCultureInfo defaultInof = langManager.CurrentlyLoadedCulture;
 
         DropDown_Language.value = List_LangInfos.IndexOf(langManager.CurrentlyLoadedCulture);
         DropDown_Language.onValueChanged.AddListener((value) => OnValueChange_Language(value));

@@ -1254,7 +1254,7 @@ public class Manager_Stage : MonoBehaviour
 
 	public void OnClick_AutoClear()
 	{
-		int nType = (int)UnityEngine.Random.Range(0, 1);
+		int nType = UnityEngine.Random.Range(0, 1);
 
 		List<Unit_Tile> list_TempTile = new List<Unit_Tile>();
 		List<Unit_Tile> listClearTiles = new List<Unit_Tile>();
