@@ -111,7 +111,7 @@ public class DB_User
         Manager_Analytics.Event_String("VideoView_Rewarded");
         User_Statistics.DBRef.RunTransaction(mutableData =>
         {
-            GameDB.DBUtil.AddValue(mutableData, "HC", 200);
+            GameDB.DBUtil.AddValue(mutableData, DBKEY.Have_Coin, 200);
             return TransactionResult.Success(mutableData);
         });
         Manager.View_Reward_Video();
@@ -430,7 +430,7 @@ public class DB_User
             User_Info.E = fbUserInfo.email;
             User_Info.N = fbUserInfo.name;
             User_Info.ID = fbUserInfo.id;
-            User_Info.PV = "Facebook";
+            User_Info.PV = DBKEY.Facebook_User;
         }
 
         IsCreate = true;
@@ -487,7 +487,7 @@ public class DB_User
                 User_Info.E = fbUserInfo.email;
                 User_Info.N = fbUserInfo.name;
                 User_Info.ID = fbUserInfo.id;
-                User_Info.PV = "Facebook";
+                User_Info.PV = DBKEY.Facebook_User;
             }
 
             Login_UserStatistics(userSnapShot);
@@ -679,7 +679,7 @@ public class DB_UserInfo
     [System.NonSerialized]
     public bool IsInit = false;
 
-    public string PV = "Anomy";
+    public string PV = DBKEY.Anonymouse_User;
     public string ID = string.Empty;
     public string N = "Guest";
     public string E = string.Empty;
