@@ -28,7 +28,7 @@ public class Control_Popup_Reward : Control_Popup
             "scale", Vector3.one,
             "time", 0.4f,
             "easetype", iTween.EaseType.easeOutBack,
-            "oncompeletetarget", gameObject,
+            "oncompletetarget", gameObject,
             "oncomplete", "onCompleteShow"));
 
         Button_Close.onClick.AddListener(OnClick_Yes);

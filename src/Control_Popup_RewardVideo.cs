@@ -17,7 +17,7 @@ public class Control_Popup_RewardVideo : Control_Popup
             "scale", Vector3.one,
             "time", 0.4f,
             "easetype", iTween.EaseType.easeOutBack,
-            "oncompeletetarget", gameObject,
+            "oncompletetarget", gameObject,
             "oncomplete", "onCompleteShow" ) );
 
         if ( Button_Yes != null )
