@@ -1,6 +1,6 @@
 using Xunit;
 
-public class Tests_Build
+public class Tests_DataTable
 {
     [Fact]
     public void DataTable_Converts_Rows_Both_Ways()
